@@ -80,7 +80,7 @@ public static class EditorCommon
     {
         // Falls back to Save As when there is no usable save path yet or the file is gone, and
         // always on Switch.
-        if (string.IsNullOrEmpty(EditorSceneController.StateHistory.SavePath) || !File.Exists(EditorSceneController.StateHistory.SavePath) || PlatformUtils.CheckBuildTarget(PlatformUtils.BuildTarget.Switch))
+        if (string.IsNullOrEmpty(EditorSceneController.StateHistory.SavePath) || !File.Exists(EditorSceneController.StateHistory.SavePath) || PlatformUtils.CheckBuildTarget(BuildTarget.Switch))
         {
             await SaveAs();
             return;
@@ -106,7 +106,7 @@ public static class EditorCommon
             return;
         }
 
-        if (PlatformUtils.CheckBuildTarget(PlatformUtils.BuildTarget.Switch))
+        if (PlatformUtils.CheckBuildTarget(BuildTarget.Switch))
         {
             EditorNotificationController.ShowNotification(GlobalAutoLoad.Translate("editor_notification_save_withoutfilename"), 1.5f);
         }

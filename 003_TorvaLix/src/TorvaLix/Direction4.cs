@@ -2,6 +2,14 @@ using UnityEngine;
 
 namespace TorvaLix
 {
+    public enum Direction4
+    {
+        Up,
+        Down,
+        Left,
+        Right
+    }
+
     public static class Direction4Utils
     {
         /// <summary>

@@ -141,15 +141,17 @@ namespace TorvaLix {
 			RaycastHitsForMovement (_raycastHitsForMovement, direction, distance);
 
 			// second, iterate over hits and clamp the movement amount
-			foreach (RaycastHit2D hit in _raycastHitsForMovement) {
+			foreach (RaycastHit2D hit in _raycastHitsForMovement.ToArray ()) {
 				// Only consider distance of the target is further than this hit is from the target
 				// This is because otherwise we would be "shortening" ourselves if you think about
 				// it... shortening the line would mean reducing the movement amount
 				if (distance <= hit.distance) {
 					break;
 				}
-				// Amount of actual distance moved
-				float amountMovedForSwap = 0 + hit.distance;
+				// Amount of actual distance moved: up to the hit, then as far as the hit object allows
+				ICollidable collidable = hit.transform.GetComponent<ICollidable> () ?? DefaultCollidable.Get ();
+				float amountMovedForSwap = hit.distance + collidable.AllowedMovementInto (transform, direction, distance - hit.distance);
+				collidable.MovementInto (transform, direction, amountMovedForSwap - hit.distance);
 				if (amountMovedForSwap < distance) {
 					// shorten result to account for the hit
 					distance = amountMovedForSwap;

@@ -103,7 +103,7 @@ namespace TorvaLix
             }
         }
 
-        public static string ApplyRichTextColor(string text, Color color)
+        public static string ApplyRichTextColor(this string text, Color color)
         {
             return string.Format("<color=#{0}>{1}</color>", ColorUtility.ToHtmlStringRGBA(color), text);
         }
@@ -129,7 +129,7 @@ namespace TorvaLix
         {
             dirPath = Path.GetFullPath(dirPath);
             // Other build targets open nothing.
-            if (PlatformUtils.CheckBuildTarget(BuildTarget.Windows))
+            if (PlatformUtils.CheckBuildTarget(BuildTarget.WindowsStandalone))
             {
                 System.Diagnostics.Process.Start("explorer.exe", dirPath);
             }
