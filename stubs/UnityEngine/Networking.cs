@@ -64,7 +64,8 @@ namespace UnityEngine.Networking
 
         /// <summary>
         /// UNITY_STANDIN_HOSTS maps host names to addresses on this machine ("name=127.0.0.1:8080,...");
-        /// a host that is neither mapped nor local is refused, as no outside address is reached.
+        /// an address that names a scheme ("name=http://127.0.0.1:8080") also replaces the URL's scheme.
+        /// A host that is neither mapped nor local is refused, as no outside address is reached.
         /// </summary>
         internal static Uri MapToThisMachine(Uri uri)
         {
@@ -74,8 +75,10 @@ namespace UnityEngine.Networking
                 var parts = entry.Split('=', 2);
                 if (parts.Length == 2 && string.Equals(parts[0].Trim(), uri.Host, StringComparison.OrdinalIgnoreCase))
                 {
-                    var target = new Uri("http://" + parts[1].Trim());
-                    return new UriBuilder(uri) { Host = target.Host, Port = target.Port }.Uri;
+                    var address = parts[1].Trim();
+                    var target = new Uri(address.Contains("://") ? address : "http://" + address);
+                    var scheme = address.Contains("://") ? target.Scheme : uri.Scheme;
+                    return new UriBuilder(uri) { Scheme = scheme, Host = target.Host, Port = target.Port }.Uri;
                 }
             }
             if (uri.IsLoopback)
