@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using TorvaLix;
 using UnityEngine;
 
@@ -6,9 +7,60 @@ using UnityEngine;
 /// </summary>
 public static class GlobalAutoLoad
 {
+    /// <summary>
+    /// Resources path of the strings file: one line per key, the key, a tab, then the English text
+    /// with {0}-style placeholders.
+    /// </summary>
+    private const string kTranslationsPath = "Translations";
+    private const char kKeySeparator = '\t';
+
+    private static Dictionary<string, string> _translations;
+
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
     private static void Load()
     {
         Initialization.Init();
+    }
+
+    /// <summary>
+    /// The text for a key with its placeholders filled from args, in order. A key with no text
+    /// comes back as the key itself, so a missing translation still shows something.
+    /// </summary>
+    public static string Translate(string key, params object[] args)
+    {
+        if (_translations == null)
+        {
+            _translations = LoadTranslations();
+        }
+
+        if (!_translations.TryGetValue(key, out string text))
+        {
+            return key;
+        }
+
+        return args.Length == 0 ? text : string.Format(text, args);
+    }
+
+    private static Dictionary<string, string> LoadTranslations()
+    {
+        var translations = new Dictionary<string, string>();
+        var asset = Resources.Load<TextAsset>(kTranslationsPath);
+        if (asset == null)
+        {
+            Debug.LogWarningFormat("Translations not found at Resources/{0}", kTranslationsPath);
+            return translations;
+        }
+
+        foreach (string line in asset.text.Split('\n'))
+        {
+            // Lines without a separator (blank ones included) hold no text.
+            string[] parts = line.TrimEnd('\r').Split(kKeySeparator, 2);
+            if (parts.Length == 2)
+            {
+                translations[parts[0]] = parts[1];
+            }
+        }
+
+        return translations;
     }
 }
