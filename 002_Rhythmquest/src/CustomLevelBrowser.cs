@@ -406,7 +406,7 @@ public class CustomLevelBrowser : MenuController {
 
             await editorState.LoadForBrowser();
 
-            string audioExtension = Path.GetExtension(editorState.Music.Name);
+            string audioExtension = Path.GetExtension(editorState.Music.Filename);
 
             return new LevelData {
                 Filename = Path.GetFileName(path),
