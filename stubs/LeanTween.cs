@@ -6,8 +6,7 @@ using UnityEngine.UI;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInSine, easeOutSine, easeInOutSine, once, clamp, pingPong
+    linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInSine, easeOutSine, easeInOutSine
 }
 
 public class LTDescr
@@ -46,9 +45,6 @@ public class LTDescr
             case LeanTweenType.easeInQuad: return t * t;
             case LeanTweenType.easeOutQuad: return t * (2 - t);
             case LeanTweenType.easeInOutQuad: return t < .5f ? 2 * t * t : -1 + (4 - 2 * t) * t;
-            case LeanTweenType.easeInCubic: return t * t * t;
-            case LeanTweenType.easeOutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
-            case LeanTweenType.easeInOutCubic: return t < .5f ? 4 * t * t * t : 1 - (float)Math.Pow(-2 * t + 2, 3) / 2;
             case LeanTweenType.easeInSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
             case LeanTweenType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2);
             case LeanTweenType.easeInOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1) / 2;
@@ -125,31 +121,23 @@ public class LeanTween : MonoBehaviour
     }
 
     /// <summary>Fades the UI graphics of the rect and its children.</summary>
-    public static LTDescr alpha(RectTransform rectTrans, float to, float time)
-    {
-        var graphics = rectTrans.GetComponentsInChildren<Graphic>(true);
-        return Add(rectTrans.gameObject, 0, () => graphics.Length > 0 ? graphics[0].color.a : 1, a =>
-        {
-            foreach (var g in graphics)
-            {
-                var c = g.color;
-                c.a = a;
-                g.color = c;
-            }
-        }, to, time);
-    }
+    public static LTDescr alpha(RectTransform rectTrans, float to, float time) =>
+        Fade(rectTrans.gameObject, rectTrans.GetComponentsInChildren<Graphic>(true), g => g.color, (g, c) => g.color = c, to, time);
 
     /// <summary>Fades the sprite renderers of the object and its children.</summary>
-    public static LTDescr alpha(GameObject gameObject, float to, float time)
+    public static LTDescr alpha(GameObject gameObject, float to, float time) =>
+        Fade(gameObject, gameObject.GetComponentsInChildren<SpriteRenderer>(true), r => r.color, (r, c) => r.color = c, to, time);
+
+    /// <summary>Tweens the alpha of every target, starting from the first one's.</summary>
+    private static LTDescr Fade<T>(GameObject owner, T[] targets, Func<T, Color> getColor, Action<T, Color> setColor, float to, float time)
     {
-        var renderers = gameObject.GetComponentsInChildren<SpriteRenderer>(true);
-        return Add(gameObject, 0, () => renderers.Length > 0 ? renderers[0].color.a : 1, a =>
+        return Add(owner, 0, () => targets.Length > 0 ? getColor(targets[0]).a : 1, a =>
         {
-            foreach (var r in renderers)
+            foreach (var target in targets)
             {
-                var c = r.color;
+                var c = getColor(target);
                 c.a = a;
-                r.color = c;
+                setColor(target, c);
             }
         }, to, time);
     }
@@ -171,10 +159,6 @@ public class LeanTween : MonoBehaviour
     public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time) => Add(gameObject, from, null, callOnUpdate, to, time);
 
     public static void cancel(int uniqueId) => _tweens.RemoveAll(t => t._id == uniqueId);
-
-    public static void cancel(GameObject gameObject) => _tweens.RemoveAll(t => ReferenceEquals(t._owner, gameObject));
-
-    public static bool isTweening(int uniqueId) => _tweens.Exists(t => t._id == uniqueId);
 
     protected virtual void Update()
     {

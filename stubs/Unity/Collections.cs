@@ -97,18 +97,6 @@ namespace Unity.Collections
             }
         }
 
-        public void CopyFrom(NativeArray<T> array) => Copy(array, this);
-
-        public void CopyTo(T[] array)
-        {
-            for (int i = 0; i < Length; i++)
-            {
-                array[i] = this[i];
-            }
-        }
-
-        public static void Copy(NativeArray<T> src, NativeArray<T> dst) => Copy(src, 0, dst, 0, src.Length);
-
         public static void Copy(NativeArray<T> src, NativeArray<T> dst, int length) => Copy(src, 0, dst, 0, length);
 
         public static void Copy(NativeArray<T> src, int srcIndex, NativeArray<T> dst, int dstIndex, int length)
@@ -121,15 +109,6 @@ namespace Unity.Collections
         }
 
         public static void Copy(T[] src, int srcIndex, NativeArray<T> dst, int dstIndex, int length)
-        {
-            Check(src.Length, srcIndex, dst.Length, dstIndex, length);
-            for (int i = 0; i < length; i++)
-            {
-                dst[dstIndex + i] = src[srcIndex + i];
-            }
-        }
-
-        public static void Copy(NativeArray<T> src, int srcIndex, T[] dst, int dstIndex, int length)
         {
             Check(src.Length, srcIndex, dst.Length, dstIndex, length);
             for (int i = 0; i < length; i++)

@@ -47,8 +47,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
-        public float pitch { get; set; } = 1;
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -57,11 +55,6 @@ namespace UnityEngine
         {
             isPlaying = true;
             Debug.Log($"AudioSource '{name}' plays '{clip?.name}'" + (loop ? " (looping)" : ""));
-        }
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1)
-        {
-            Debug.Log($"AudioSource '{name}' plays one shot '{oneShot?.name}' at volume {volumeScale}");
         }
 
         public void Stop() => isPlaying = false;
@@ -77,12 +70,8 @@ namespace UnityEngine
 
         public static event AudioConfigurationChangeHandler OnAudioConfigurationChanged;
 
-        public static int outputSampleRate => kOutputRate;
-
         public static double dspTime => Math.Floor(Time.realtimeSinceStartupAsDouble * kOutputRate / kBufferSize) * kBufferSize / kOutputRate;
 
-        /// <summary>What the engine does when the output device changes.</summary>
-        public static void ChangeDevice() => OnAudioConfigurationChanged?.Invoke(true);
     }
 }
 

@@ -67,17 +67,12 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, WebGLPlayer }
-
     public static class Application
     {
         internal static readonly List<string> OpenedUrls = new List<string>();
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>The page's URL: empty in a standalone player; only a test sets it.</summary>
         public static string absoluteURL { get; internal set; } = "";
@@ -96,9 +91,6 @@ namespace UnityEngine
                 return path;
             }
         }
-
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static bool IsPlaying(Object obj) => obj != null;
 
@@ -216,28 +208,11 @@ namespace UnityEngine
             return index;
         }
 
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames)
-            {
-                mask |= 1 << NameToLayer(n);
-            }
-            return mask;
-        }
     }
 
     public class YieldInstruction { }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -271,18 +246,9 @@ namespace UnityEngine
         }
     }
 
-    public class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => !_predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete()
         {
@@ -297,8 +263,6 @@ namespace UnityEngine
         internal readonly IEnumerator Root;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Wait;
-        internal float WaitStart;
-        internal float WaitStartRealtime;
         internal bool Done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -315,8 +279,6 @@ namespace UnityEngine
             {
                 case WaitForEndOfFrame _:
                     return endOfFrame;
-                case WaitForSeconds w:
-                    return !endOfFrame && Time.time - WaitStart >= w.Seconds - 1e-5f;
                 case Coroutine c:
                     return !endOfFrame && c.Done;
                 case AsyncOperation op:

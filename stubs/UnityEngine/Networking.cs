@@ -180,52 +180,38 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerAudioClip : DownloadHandler
     {
         private AudioClip _clip;
-        private float[] _samples;
-        private int _channels;
-        private int _rate;
 
         public DownloadHandlerAudioClip(string url, AudioType audioType) { }
 
         public bool streamAudio { get; set; }
 
-        public AudioClip audioClip => GetClip();
-
-        public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?.GetClip();
-
-        private AudioClip GetClip()
-        {
-            if (_clip == null && _samples != null)
-            {
-                _clip = AudioClip.Create(_name, _samples.Length / _channels, _channels, _rate, false);
-                _clip.SetData(_samples, 0);
-            }
-            return _clip;
-        }
-
-        private string _name;
+        public static AudioClip GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAudioClip)?._clip;
 
         /// <summary>WAV is read by hand, Ogg Vorbis by NVorbis and MP3 by NLayer.</summary>
         internal void Decode(string name, AudioType type)
         {
-            _name = name;
+            float[] samples;
+            int channels, rate;
             switch (type)
             {
                 case AudioType.WAV:
-                    (_samples, _channels, _rate) = AudioDecoding.ReadWav(data);
+                    (samples, channels, rate) = AudioDecoding.ReadWav(data);
                     break;
                 case AudioType.OGGVORBIS:
                     using (var reader = new NVorbis.VorbisReader(new MemoryStream(data), true))
                     {
-                        (_samples, _channels, _rate) = AudioDecoding.ReadAll(reader.ReadSamples, reader.Channels, reader.SampleRate);
+                        (samples, channels, rate) = AudioDecoding.ReadAll(reader.ReadSamples, reader.Channels, reader.SampleRate);
                     }
                     break;
                 case AudioType.MPEG:
                     var mpeg = new NLayer.MpegFile(new MemoryStream(data));
-                    (_samples, _channels, _rate) = AudioDecoding.ReadAll(mpeg.ReadSamples, mpeg.Channels, mpeg.SampleRate);
+                    (samples, channels, rate) = AudioDecoding.ReadAll(mpeg.ReadSamples, mpeg.Channels, mpeg.SampleRate);
                     break;
                 default:
                     throw new NotSupportedException("Unknown audio type");
             }
+            _clip = AudioClip.Create(name, samples.Length / channels, channels, rate, false);
+            _clip.SetData(samples, 0);
         }
     }
 

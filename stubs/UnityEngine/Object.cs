@@ -61,8 +61,6 @@ namespace UnityEngine
             return clone;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => Host.AllComponents().OfType<T>().FirstOrDefault();
-
         internal virtual Object CloneObject() => (Object)MemberwiseClone();
     }
 
@@ -78,17 +76,8 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            _isAsset = Host.CreatingAssets;
             _components.Add(new Transform { _gameObject = this });
             Host.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform => (Transform)_components[0];
@@ -97,7 +86,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         internal bool IsLive => !_destroyed && !_isAsset && activeInHierarchy;
 
         public void SetActive(bool value)
@@ -119,12 +107,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
@@ -145,7 +127,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -183,7 +164,6 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName) => Host.Invoke(this, methodName);
     }
 
     public class Behaviour : Component
@@ -216,10 +196,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(this, routine);
-        public void StopAllCoroutines() => Host.StopAllCoroutines(this);
-        public void Invoke(string methodName, float time) => StartCoroutine(Host.InvokeLater(this, methodName, time));
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -236,11 +213,7 @@ namespace UnityEngine
         }
 
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => _children.Count;
-        public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
-        public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -265,8 +238,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
 
@@ -287,7 +258,6 @@ namespace UnityEngine
             return new Vector3(s.x != 0 ? d.x / s.x : 0, s.y != 0 ? d.y / s.y : 0, s.z != 0 ? d.z / s.z : 0);
         }
 
-        public Transform Find(string n) => _children.FirstOrDefault(c => c.name == n);
     }
 
     public class RectTransform : Transform
@@ -295,8 +265,6 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }

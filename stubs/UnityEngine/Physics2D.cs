@@ -80,13 +80,6 @@ namespace UnityEngine
                 var center = origin + dir * tEnter;
                 float px = Overlap(center.x - half.x, center.x + half.x, b.min.x, b.max.x);
                 float py = Overlap(center.y - half.y, center.y + half.y, b.min.y, b.max.y);
-                if (tEnter > 0)
-                {
-                    if (dir.x > 0 && Math.Abs(center.x + half.x - b.min.x) < 1e-4f) px = b.min.x;
-                    if (dir.x < 0 && Math.Abs(center.x - half.x - b.max.x) < 1e-4f) px = b.max.x;
-                    if (dir.y > 0 && Math.Abs(center.y + half.y - b.min.y) < 1e-4f) py = b.min.y;
-                    if (dir.y < 0 && Math.Abs(center.y - half.y - b.max.y) < 1e-4f) py = b.max.y;
-                }
                 hits.Add(new RaycastHit2D
                 {
                     point = new Vector2(px, py),

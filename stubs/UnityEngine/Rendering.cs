@@ -41,7 +41,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public float aspect => Screen.width * rect.width / (Screen.height * rect.height);
-        public Color backgroundColor { get; set; }
         public int pixelWidth => (int)(Screen.width * rect.width);
         public int pixelHeight => (int)(Screen.height * rect.height);
 
@@ -53,12 +52,6 @@ namespace UnityEngine
             return new Vector3(c.x + (p.x - pixelWidth / 2f) * unitsPerPixel, c.y + (p.y - pixelHeight / 2f) * unitsPerPixel, p.z);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            float pixelsPerUnit = pixelHeight / (2 * orthographicSize);
-            var c = transform.position;
-            return new Vector3((p.x - c.x) * pixelsPerUnit + pixelWidth / 2f, (p.y - c.y) * pixelsPerUnit + pixelHeight / 2f, p.z);
-        }
     }
 
     public class Renderer : Component
@@ -66,7 +59,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public Material sharedMaterial { get; set; } = new Material();
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         private readonly Dictionary<string, float> _block = new Dictionary<string, float>();
 
         public void GetPropertyBlock(MaterialPropertyBlock block)
@@ -93,8 +85,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public SpriteDrawMode drawMode { get; set; }
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -102,7 +92,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class MaterialPropertyBlock
@@ -148,7 +137,6 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) => _pixels[y * width + x] = color;
         public Color GetPixel(int x, int y) => _pixels[y * width + x];
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
         public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, _pixels.Length);
 
         /// <summary>The raw buffer; writes go straight into the texture.</summary>

@@ -1,11 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are the builders the host registered by name.
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) => UnityStandIn.Host.LoadSceneAtEndOfFrame(sceneName);
@@ -13,6 +8,5 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scene is loaded at the end of the frame, and the operation is done then.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName) => UnityStandIn.Host.LoadSceneAtEndOfFrame(sceneName);
 
-        public static Scene GetActiveScene() => new Scene { name = UnityStandIn.Host.CurrentScene };
     }
 }
