@@ -1,5 +1,6 @@
 // The start: does the host's part for the game's scripts (builds what a scene would hold, runs frames, feeds input).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using TorvaLix;
 using UnityEngine;
@@ -10,19 +11,29 @@ public static class Program
 {
     private const float kFrame = 1f / 60f;
 
+    private static Action _report = Report;
+
+    /// <summary>Direction words also move the UI's Navigate action.</summary>
+    private static readonly Dictionary<string, Vector2> kDirections = new Dictionary<string, Vector2>
+    {
+        ["up"] = Vector2.up, ["down"] = -Vector2.up, ["left"] = -Vector2.right, ["right"] = Vector2.right,
+    };
+
     public static int Main(string[] args)
     {
-        string scene = args.Length > 0 ? args[0] : "platformer";
+        string scene = args.Length > 0 ? args[0] : "menu";
         Host.LogWriter = Console.Out;
-        Host.RegisterScene("platformer", BuildPlatformer);
+        Host.RegisterScene("platformer", () => { _report = Report; BuildPlatformer(); });
+        Host.RegisterScene("menu", () => { _report = MenuScene.Report; MenuScene.Build(); });
+        Host.RegisterScene("customlevel", () => { _report = () => { }; Console.WriteLine("customlevel: " + CustomLevelController.PathToLoad); });
         if (!Host.HasScene(scene))
         {
-            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: platformer");
+            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: menu, platformer");
             return 2;
         }
         Host.Boot(typeof(GlobalAutoLoad).Assembly, scene);
         Host.Run(60, kFrame);
-        Report();
+        _report();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -35,8 +46,22 @@ public static class Program
             {
                 case "press":
                 case "release":
-                    Host.SetInput(words[1], words[0] == "press" ? 1 : 0);
+                    float value = words[0] == "press" ? 1 : 0;
+                    Host.SetInput(words[1], value);
+                    if (kDirections.TryGetValue(words[1], out var direction))
+                    {
+                        Host.SetInput("Navigate", direction * value);
+                    }
                     Host.Step(kFrame);
+                    break;
+                case "point":
+                    Host.SetInput("Point", new Vector2(Number(words[1]), Number(words[2])));
+                    Host.Step(kFrame);
+                    break;
+                case "scroll":
+                    Host.SetInput("ScrollWheel", new Vector2(0, Number(words[1])));
+                    Host.Step(kFrame);
+                    Host.SetInput("ScrollWheel", Vector2.zero);
                     break;
                 case "wait":
                     Host.Run(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1, kFrame);
@@ -44,13 +69,15 @@ public static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("Input lines: press <left|right|jump>, release <left|right|jump>, wait <frames>, quit");
+                    Console.WriteLine("Input lines: press <action>, release <action>, point <x> <y>, scroll <amount>, wait <frames>, quit");
                     continue;
             }
-            Report();
+            _report();
         }
         return 0;
     }
+
+    private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
 
     private static string _lastReport = "";
 

@@ -79,6 +79,15 @@ public class CustomLevelPanel : MonoBehaviour
     }
 
     /// <summary>
+    /// The key of the level's saved status and coins: name, "-", hash, as CustomLevelStats builds
+    /// it. A row whose file could not be read has no name.
+    /// </summary>
+    public static string GetLevelKey(CustomLevelBrowser.LevelData levelData)
+    {
+        return levelData.LevelMetadata?.LevelName + "-" + levelData.Hash;
+    }
+
+    /// <summary>
     /// Entries of any other Data type leave the panel as it was, still showing whatever was shown
     /// before.
     /// </summary>

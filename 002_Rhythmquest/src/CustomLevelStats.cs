@@ -12,6 +12,15 @@ public static class CustomLevelStats
         return Mathf.RoundToInt(Mathf.Clamp01((normalizedDifficulty + highestSectionDifficulty) / 2) * 100);
     }
 
+    /// <summary>
+    /// The estimate's band (five bands of 20, the top one taking 100) with the number itself.
+    /// </summary>
+    public static string EstimatedDifficultyText(int estimatedDifficulty0to100)
+    {
+        int band = Mathf.Clamp(estimatedDifficulty0to100 / 20, 0, 4);
+        return GlobalAutoLoad.Translate("customlevel_estimateddifficulty", GlobalAutoLoad.Translate("customlevel_difficulty_" + band), estimatedDifficulty0to100);
+    }
+
     public static float NormalizedDifficulty(float actionsPerSecond)
     {
         // Arctan curve centred at 3.2 actions per second. Adding atan(4) makes 0 map to 0;

@@ -173,7 +173,7 @@ public class EditorState
         File.WriteAllBytes(tempPath, Music.Bytes);
         try
         {
-            using UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(Utils.GetUri(tempPath), GetAudioType(ext));
+            using UnityWebRequest www = UnityWebRequestMultimedia.GetAudioClip(Utils.GetUri(tempPath), EditorCommon.GetAudioType(ext));
             await www.SendWebRequest();
             if (www.result != UnityWebRequest.Result.Success)
             {
@@ -202,20 +202,6 @@ public class EditorState
         if (texture.LoadImage(LevelData.Banner))
         {
             LevelData.BannerTexture = texture;
-        }
-    }
-
-    /// <summary>
-    /// The same mapping as EditorCommon.GetAudioType: mp3, wav and ogg, case ignored.
-    /// </summary>
-    private static AudioType GetAudioType(string ext)
-    {
-        switch (ext.ToLowerInvariant())
-        {
-            case ".mp3": return AudioType.MPEG;
-            case ".wav": return AudioType.WAV;
-            case ".ogg": return AudioType.OGGVORBIS;
-            default: return AudioType.UNKNOWN;
         }
     }
 }

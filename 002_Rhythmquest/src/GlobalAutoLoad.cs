@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading.Tasks;
 using TorvaLix;
 using UnityEngine;
 
@@ -14,12 +18,40 @@ public static class GlobalAutoLoad
     private const string kTranslationsPath = "Translations";
     private const char kKeySeparator = '\t';
 
+    private const string kSaveFile = "save.json";
+
+    private static readonly JsonSerializerOptions kSaveFormat = new JsonSerializerOptions
+    {
+        IncludeFields = true,
+        WriteIndented = true,
+        Converters = { new JsonStringEnumConverter() },
+    };
+
     private static Dictionary<string, string> _translations;
+
+    /// <summary>
+    /// Saves are written one after another, in the order they were asked for.
+    /// </summary>
+    private static Task _saving = Task.CompletedTask;
+
+    private static string SavePath => Path.Combine(Application.persistentDataPath, kSaveFile);
 
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
     private static void Load()
     {
+        SaveData.Current = File.Exists(SavePath) ? JsonSerializer.Deserialize<SaveData>(File.ReadAllText(SavePath), kSaveFormat) : new SaveData();
         Initialization.Init();
+    }
+
+    /// <summary>
+    /// Writes the save data as it is now; the file is written off the main thread.
+    /// </summary>
+    public static Task SaveAsync()
+    {
+        string path = SavePath;
+        string json = JsonSerializer.Serialize(SaveData.Current, kSaveFormat);
+        _saving = _saving.ContinueWith(_ => File.WriteAllText(path, json), TaskScheduler.Default);
+        return _saving;
     }
 
     /// <summary>

@@ -49,6 +49,7 @@ namespace UnityEngine
         public bool loop { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
+        public float volume { get; set; } = 1;
 
         /// <summary>Nothing is heard: the clip is logged.</summary>
         public void Play()
@@ -57,7 +58,16 @@ namespace UnityEngine
             Debug.Log($"AudioSource '{name}' plays '{clip?.name}'" + (loop ? " (looping)" : ""));
         }
 
-        public void Stop() => isPlaying = false;
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => Debug.Log($"AudioSource '{name}' plays '{clip?.name}' once");
+
+        public void Stop()
+        {
+            if (isPlaying)
+            {
+                Debug.Log($"AudioSource '{name}' stops '{clip?.name}'");
+            }
+            isPlaying = false;
+        }
     }
 
     public static class AudioSettings

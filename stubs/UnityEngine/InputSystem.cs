@@ -63,7 +63,7 @@ namespace UnityEngine.InputSystem
             _changed.Add(name);
         }
 
-        /// <summary>Input is processed at the start of a frame: performed fires for what changed.</summary>
+        /// <summary>Input is processed at the start of a frame: performed fires for what changed to a value other than zero.</summary>
         internal static void BeginFrame()
         {
             var changed = _changed.ToArray();
@@ -72,7 +72,7 @@ namespace UnityEngine.InputSystem
             {
                 foreach (var action in _enabled.ToArray())
                 {
-                    if (action.name == n && action.performed != null)
+                    if (action.name == n && action.performed != null && _values[n] != Vector2.zero)
                     {
                         action.performed(new CallbackContext(action));
                     }
@@ -85,7 +85,6 @@ namespace UnityEngine.InputSystem
             _values.Clear();
             _pressFrames.Clear();
             _changed.Clear();
-            _enabled.Clear();
         }
 
         public struct CallbackContext

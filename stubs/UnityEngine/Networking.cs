@@ -91,7 +91,9 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation { webRequest = this };
-            Task.Run(Fetch).ContinueWith(_ => Host.Post(operation.Complete));
+            // A file is read at once, so the operation is done in the next frame; HTTP runs in the background.
+            Task fetch = url.StartsWith("file:") ? Fetch() : Task.Run(Fetch);
+            fetch.ContinueWith(_ => Host.Post(operation.Complete), TaskContinuationOptions.ExecuteSynchronously);
             return operation;
         }
 

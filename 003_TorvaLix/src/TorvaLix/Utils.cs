@@ -135,7 +135,7 @@ namespace TorvaLix
             }
             else if (PlatformUtils.CheckBuildTarget(BuildTarget.Osx | BuildTarget.Linux))
             {
-                System.Diagnostics.Process.Start("open", dirPath);
+                System.Diagnostics.Process.Start(PlatformUtils.CheckBuildTarget(BuildTarget.Osx) ? "open" : "xdg-open", dirPath);
             }
         }
 

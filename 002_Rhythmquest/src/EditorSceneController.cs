@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.Linq;
+using Rhythmquest;
+using UnityEngine;
+
+/// <summary>
+/// The level editor's scene: the level being edited, with its save history, and what the editor's
+/// parts ask of the scene. It starts on a new, empty level.
+/// </summary>
+public class EditorSceneController : MonoBehaviour
+{
+    private static readonly Rhythmquest.EventType[] kAttackTypes =
+    {
+        Rhythmquest.EventType.SingleEnemy, Rhythmquest.EventType.MovingEnemy, Rhythmquest.EventType.DoubleEnemy,
+        Rhythmquest.EventType.DoubleEnemyHelper, Rhythmquest.EventType.MultiHitEnemy, Rhythmquest.EventType.MultiHitEnemyHelper,
+        Rhythmquest.EventType.MultiHitEnemyEighth, Rhythmquest.EventType.MultiHitEnemyHelperEighth,
+    };
+
+    private static readonly Rhythmquest.EventType[] kJumpTypes =
+    {
+        Rhythmquest.EventType.NormalJump, Rhythmquest.EventType.NormalJumpUp, Rhythmquest.EventType.NormalJumpDown,
+        Rhythmquest.EventType.AirJump, Rhythmquest.EventType.FlyJump,
+    };
+
+    private static EditorSceneController _instance;
+
+    private readonly EditorStateHistory _history = new EditorStateHistory();
+
+    public static EditorStateHistory StateHistory => _instance._history;
+
+    public static EditorState State => StateHistory.State;
+
+    /// <summary>
+    /// Builds the level again from the state.
+    /// </summary>
+    public static void RefreshLevel()
+    {
+    }
+
+    /// <summary>
+    /// The level's figures as the browser shows them, taken from the normal chart, with each chart's
+    /// coins and action rates.
+    /// </summary>
+    public static CustomLevelStatsProto GenerateStats()
+    {
+        var events = State.NormalChart.Events;
+        int Count(params Rhythmquest.EventType[] types) => events.Count(e => types.Contains(e.Type));
+        var jumpBeats = new HashSet<float>(events.Where(e => kJumpTypes.Contains(e.Type)).Select(e => e.Beat));
+
+        CustomLevelDifficultyStatsProto normal = DifficultyStats(State.NormalChart);
+        return new CustomLevelStatsProto
+        {
+            CoinCount = normal.CoinCount,
+            ActionsPerSecond = normal.ActionsPerSecond,
+            ActionsPerSecondHighestSection = normal.ActionsPerSecondHighestSection,
+            BasicEnemyCount = Count(Rhythmquest.EventType.SingleEnemy),
+            FlyingEnemyCount = Count(Rhythmquest.EventType.MovingEnemy),
+            DoubleHitEnemyCount = Count(Rhythmquest.EventType.DoubleEnemy),
+            MultiHitEnemyCount = Count(Rhythmquest.EventType.MultiHitEnemy),
+            MultiHitEnemyEighthCount = Count(Rhythmquest.EventType.MultiHitEnemyEighth),
+            // An attack on a jump's beat is pressed together with the jump.
+            CombinedEnemyCount = events.Count(e => kAttackTypes.Contains(e.Type) && jumpBeats.Contains(e.Beat)),
+            SpikeEnemyCount = Count(Rhythmquest.EventType.SpikeEnemy),
+            CheckpointCount = State.NormalChart.Checkpoints.Count,
+            NormalJumpCount = Count(Rhythmquest.EventType.NormalJump, Rhythmquest.EventType.NormalJumpUp, Rhythmquest.EventType.NormalJumpDown),
+            AirJumpCount = Count(Rhythmquest.EventType.AirJump),
+            FlightPathCount = Count(Rhythmquest.EventType.FlyStart),
+            WaterZoneCount = Count(Rhythmquest.EventType.WaterStart),
+            SpeedZoneCount = Count(Rhythmquest.EventType.SpeedStart),
+            MusicLengthSeconds = State.Music.Length,
+            EasyStats = DifficultyStats(State.EasyChart),
+            NormalStats = normal,
+            HardStats = DifficultyStats(State.HardChart),
+        };
+    }
+
+    /// <summary>
+    /// Coins are the coin events and the multi-hit enemies, which pay one each. An action is a jump
+    /// or attack input. The rate is taken over the time from beat 0 to the last action, and per
+    /// section between checkpoints for the busiest one.
+    /// </summary>
+    private static CustomLevelDifficultyStatsProto DifficultyStats(DifficultyChart chart)
+    {
+        float secondsPerBeat = State.Music.Bpm > 0 ? 60f / State.Music.Bpm : 0.5f;
+        List<float> actions = chart.Events.Where(e => kAttackTypes.Contains(e.Type) || kJumpTypes.Contains(e.Type)).Select(e => e.Beat).ToList();
+        float lastAction = actions.DefaultIfEmpty(0).Max();
+
+        float highest = 0;
+        List<float> bounds = chart.Checkpoints.Select(c => c.Beat).Where(b => b > 0 && b < lastAction).Append(0).Append(lastAction).OrderBy(b => b).ToList();
+        for (int i = 1; i < bounds.Count; i++)
+        {
+            if (bounds[i] > bounds[i - 1])
+            {
+                int count = actions.Count(b => b >= bounds[i - 1] && (b < bounds[i] || (i == bounds.Count - 1 && b <= bounds[i])));
+                highest = Mathf.Max(highest, count / ((bounds[i] - bounds[i - 1]) * secondsPerBeat));
+            }
+        }
+
+        return new CustomLevelDifficultyStatsProto
+        {
+            CoinCount = chart.Events.Count(e => e.Type == Rhythmquest.EventType.Coin || e.Type == Rhythmquest.EventType.MultiHitEnemy || e.Type == Rhythmquest.EventType.MultiHitEnemyEighth),
+            ActionsPerSecond = lastAction > 0 ? actions.Count / (lastAction * secondsPerBeat) : 0,
+            ActionsPerSecondHighestSection = highest,
+        };
+    }
+
+    protected virtual void Awake()
+    {
+        _instance = this;
+        _history.InitWithState(EditorState.FromProto(new EditorStateProto(), true), null);
+    }
+}
