@@ -25,10 +25,14 @@ public static class Program
         Host.LogWriter = Console.Out;
         Host.RegisterScene("platformer", () => { _report = Report; BuildPlatformer(); });
         Host.RegisterScene("menu", () => { _report = MenuScene.Report; MenuScene.Build(); });
-        Host.RegisterScene("customlevel", () => { _report = () => { }; Console.WriteLine("customlevel: " + CustomLevelController.PathToLoad); });
+        Host.RegisterScene("customlevel", () => { _report = LevelScene.Report; LevelScene.Build(); });
+        if (scene == "customlevel")
+        {
+            CustomLevelController.PathToLoad = args.Length > 1 ? args[1] : null;
+        }
         if (!Host.HasScene(scene))
         {
-            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: menu, platformer");
+            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: menu, customlevel <level file>, platformer");
             return 2;
         }
         Host.Boot(typeof(GlobalAutoLoad).Assembly, scene);
@@ -63,13 +67,20 @@ public static class Program
                     Host.Step(kFrame);
                     Host.SetInput("ScrollWheel", Vector2.zero);
                     break;
+                case "setting":
+                    GameSettings.ById[Enum.Parse<GameSettings.Id>(words[1])].Set(int.Parse(words[2], CultureInfo.InvariantCulture));
+                    Host.Step(kFrame);
+                    break;
+                case "practice":
+                    GameController.PracticeMode = words[1] == "on";
+                    break;
                 case "wait":
                     Host.Run(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1, kFrame);
                     break;
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("Input lines: press <action>, release <action>, point <x> <y>, scroll <amount>, wait <frames>, quit");
+                    Console.WriteLine("Input lines: press <action>, release <action>, point <x> <y>, scroll <amount>, setting <id> <value>, practice on|off, wait <frames>, quit");
                     continue;
             }
             _report();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Rhythmquest;
@@ -22,19 +23,55 @@ public class EditorSceneController : MonoBehaviour
         Rhythmquest.EventType.AirJump, Rhythmquest.EventType.FlyJump,
     };
 
+    /// <summary>
+    /// The level objects the editor can highlight, wherever they are made.
+    /// </summary>
+    private static readonly List<IEditorHighlightable> _highlightables = new List<IEditorHighlightable>();
+
     private static EditorSceneController _instance;
 
     private readonly EditorStateHistory _history = new EditorStateHistory();
 
+    private bool _editMode = true;
+
+    /// <summary>
+    /// Whether the editor's scene is loaded; outside it nothing is in edit mode.
+    /// </summary>
+    public static bool Exists => _instance != null;
+
+    /// <summary>
+    /// Editing, as opposed to previewing the level.
+    /// </summary>
+    public static bool EditMode => Exists && _instance._editMode;
+
+    public static event Action<bool> EditModeChanged;
+
     public static EditorStateHistory StateHistory => _instance._history;
 
     public static EditorState State => StateHistory.State;
+
+    public static void RegisterHighlightable(IEditorHighlightable highlightable)
+    {
+        _highlightables.Add(highlightable);
+    }
+
+    public static void UnregisterHighlightable(IEditorHighlightable highlightable)
+    {
+        _highlightables.Remove(highlightable);
+    }
+
+    public static void SetEditMode(bool editMode)
+    {
+        _instance._editMode = editMode;
+        EditModeChanged?.Invoke(editMode);
+    }
 
     /// <summary>
     /// Builds the level again from the state.
     /// </summary>
     public static void RefreshLevel()
     {
+        LevelController.Load(State);
     }
 
     /// <summary>

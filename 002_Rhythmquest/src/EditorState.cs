@@ -182,6 +182,7 @@ public class EditorState
 
             MusicData music = Music;
             music.Clip = DownloadHandlerAudioClip.GetContent(www);
+            music.Clip.name = Music.Filename;
             Music = music;
         }
         finally

@@ -156,13 +156,13 @@ public class JumpActionEffectTrigger : Interactable, IEditorHighlightable, IEdit
 
         if (EditorData.Length > 0)
         {
-            if (EditorData[0].Type == LevelGenerator.EventType.NormalJumpDown)
+            if (EditorData[0].Type == Rhythmquest.EventType.NormalJumpDown)
             {
                 // Down-jump events start the arc with velocity -10, up-jumps with 10; anything
                 // else uses 0.
                 velocity = -10f;
             }
-            else if (EditorData[0].Type == LevelGenerator.EventType.NormalJumpUp)
+            else if (EditorData[0].Type == Rhythmquest.EventType.NormalJumpUp)
             {
                 velocity = 10f;
             }

@@ -108,7 +108,7 @@ public class MultiHitEnemy : Interactable, IEditorHighlightable, IEditorEventDat
         _sprite.color = color;
 
         var helperColor = _helper1.color;
-        color.a = Mathf.Clamp01(percent);
+        helperColor.a = Mathf.Clamp01(percent);
         _helper1.color = helperColor;
         _helper2.color = helperColor;
     }

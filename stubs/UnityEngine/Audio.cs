@@ -43,22 +43,46 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The play position runs with the host's clock; nothing is heard, what plays is logged.</summary>
     public class AudioSource : Behaviour
     {
+        private bool _playing;
+        private float _time;
+        private double _playedAt;
+
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool isPlaying { get; private set; }
         public float volume { get; set; } = 1;
+        public float pitch { get; set; } = 1;
 
-        /// <summary>Nothing is heard: the clip is logged.</summary>
+        /// <summary>A clip that is not looped stops at its end.</summary>
+        public bool isPlaying => _playing && (loop || clip == null || time < clip.length);
+
+        public float time
+        {
+            get => _playing ? _time + (float)(Time.realtimeSinceStartupAsDouble - _playedAt) * pitch : _time;
+            set
+            {
+                _time = value;
+                _playedAt = Time.realtimeSinceStartupAsDouble;
+            }
+        }
+
         public void Play()
         {
-            isPlaying = true;
+            _playedAt = Time.realtimeSinceStartupAsDouble;
+            _playing = true;
             Debug.Log($"AudioSource '{name}' plays '{clip?.name}'" + (loop ? " (looping)" : ""));
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) => Debug.Log($"AudioSource '{name}' plays '{clip?.name}' once");
+
+        public void Pause()
+        {
+            _time = time;
+            _playing = false;
+        }
 
         public void Stop()
         {
@@ -66,7 +90,8 @@ namespace UnityEngine
             {
                 Debug.Log($"AudioSource '{name}' stops '{clip?.name}'");
             }
-            isPlaying = false;
+            _playing = false;
+            _time = 0;
         }
     }
 
