@@ -104,17 +104,30 @@ namespace UnityEngine
         public static void Quit() => Debug.Log("Application.Quit");
     }
 
+    public struct RefreshRate
+    {
+        public uint numerator;
+        public uint denominator;
+
+        public double value => (double)numerator / denominator;
+
+        public override string ToString() => value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     public struct Resolution
     {
         public int width;
         public int height;
+        public RefreshRate refreshRateRatio;
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static Resolution currentResolution => new Resolution { width = width, height = height };
+        /// <summary>The stand-in display runs at 60 Hz; a test may set another rate.</summary>
+        internal static RefreshRate refreshRate = new RefreshRate { numerator = 60, denominator = 1 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRateRatio = refreshRate };
     }
 
     public class TextAsset : Object

@@ -1,4 +1,4 @@
-// Stand-in for the Input System package: an InputAction reads the stand-in device's value for its name, which the host sets.
+// Stand-in for the Input System package: an InputAction reads the stand-in device's value for its name, which the host sets; the gamepad logs its rumble.
 using System;
 using System.Collections.Generic;
 
@@ -94,5 +94,15 @@ namespace UnityEngine.InputSystem
             public InputAction action => _action;
             public T ReadValue<T>() where T : struct => _action.ReadValue<T>();
         }
+    }
+
+    /// <summary>The stand-in gamepad: nothing shakes, the rumble is logged.</summary>
+    public class Gamepad
+    {
+        public static Gamepad current { get; } = new Gamepad();
+
+        public void SetMotorSpeeds(float lowFrequency, float highFrequency) => Debug.Log($"Gamepad rumbles (low {lowFrequency}, high {highFrequency})");
+
+        public void ResetHaptics() => Debug.Log("Gamepad rumble stops");
     }
 }

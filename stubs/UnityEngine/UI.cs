@@ -1,4 +1,5 @@
 // Stand-in for uGUI (UnityEngine.UI) and TextMeshPro: graphics hold colour, text and enabled state; nothing is drawn.
+using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -27,7 +28,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Interactable unless it or an enclosing CanvasGroup says otherwise. Automatic navigation moves
+    /// Interactable unless it or an enclosing CanvasGroup says otherwise (up to one that ignores its parent groups). Automatic navigation moves
     /// to the nearest interactable selectable in the direction, as Unity scores them.
     /// </summary>
     public class Selectable : MonoBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
@@ -49,6 +50,10 @@ namespace UnityEngine.UI
                 if (group != null && !group.interactable)
                 {
                     return false;
+                }
+                if (group != null && group.ignoreParentGroups)
+                {
+                    break;
                 }
             }
             return interactable;
@@ -142,14 +147,34 @@ namespace UnityEngine
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
     }
 }
 
 namespace TMPro
 {
+    public class TMP_FontAsset : UnityEngine.Object { }
+
+    /// <summary>The stand-in font is monospaced: every character shown (a sprite counts as one) is 18 units wide.</summary>
     public class TMP_Text : UnityEngine.UI.Graphic
     {
+        private const float kCharacterWidth = 18;
+
         public string text { get; set; } = "";
+        public TMP_FontAsset font { get; set; }
+
+        /// <summary>As of the last mesh update.</summary>
+        public float renderedWidth { get; private set; }
+
+        /// <summary>An inactive text's mesh is rebuilt only when ignoreActiveState is set.</summary>
+        public void ForceMeshUpdate(bool ignoreActiveState = false)
+        {
+            if (ignoreActiveState || isActiveAndEnabled)
+            {
+                string shown = Regex.Replace(Regex.Replace(text, "<sprite[^>]*>", "#"), "<[^>]*>", "");
+                renderedWidth = shown.Length * kCharacterWidth;
+            }
+        }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

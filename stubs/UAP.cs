@@ -1,0 +1,23 @@
+// Stand-in for the UI Accessibility Plugin (UAP): its screen reader, off unless a test turns it on, and its accessible button.
+using UnityEngine;
+
+public static class UAP_AccessibilityManager
+{
+    /// <summary>Off, as on a machine without the screen reader; only a test turns it on.</summary>
+    internal static bool Active;
+}
+
+public class AccessibleButton : MonoBehaviour
+{
+    private string _text = "";
+
+    /// <summary>Nothing is heard: while the screen reader is on, a new text is logged as it would be read.</summary>
+    public void SetCustomText(string itemText)
+    {
+        if (UAP_AccessibilityManager.Active && itemText != _text)
+        {
+            Debug.Log("Screen reader: " + itemText);
+        }
+        _text = itemText;
+    }
+}
