@@ -34,6 +34,16 @@ public static class GlobalAutoLoad
     /// </summary>
     private static Task _saving = Task.CompletedTask;
 
+    /// <summary>
+    /// True in a demo build (built with DEMO defined); only a test sets it otherwise.
+    /// </summary>
+    public static bool IsDemo { get; internal set; } =
+#if DEMO
+        true;
+#else
+        false;
+#endif
+
     private static string SavePath => Path.Combine(Application.persistentDataPath, kSaveFile);
 
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]

@@ -17,14 +17,27 @@ public class MenuButton : Button
     public string LockAction { get; set; } = "";
 
     /// <summary>
-    /// "switch_X" goes to the menu whose key is X and "back" to the menu before; an empty action
-    /// does nothing.
+    /// "switch_X" goes to the menu whose key is X, "overlay_X" opens the overlay whose key is X,
+    /// "buy_X" buys the shop entry X and "back" closes the top overlay, or without one goes to the
+    /// menu before; an empty action does nothing.
     /// </summary>
     public static void ClickHandler(string action)
     {
         if (action.StartsWith("switch_"))
         {
             MenuSceneController.SwitchMenu(action.Substring("switch_".Length));
+        }
+        else if (action.StartsWith("overlay_"))
+        {
+            OverlayController.PushOverlay(action.Substring("overlay_".Length));
+        }
+        else if (action.StartsWith("buy_"))
+        {
+            SaveData.Current.Buy(action.Substring("buy_".Length));
+        }
+        else if (action == "back" && OverlayController.HasOverlay)
+        {
+            OverlayController.PopOverlay();
         }
         else if (action == "back")
         {

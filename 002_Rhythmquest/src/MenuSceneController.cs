@@ -15,11 +15,18 @@ public class MenuSceneController : MonoBehaviour
     /// </summary>
     private const float kFadeSpeed = 2f;
 
+    /// <summary>
+    /// The menu music's tempo.
+    /// </summary>
+    private const float kMusicBpm = 120f;
+
     private static MenuSceneController _instance;
 
     private static float _transitionEnd;
 
     private static float _fadeVolume = 1;
+
+    private static double _musicStartTime;
 
     [SerializeField]
     private MenuController _firstMenu;
@@ -70,6 +77,14 @@ public class MenuSceneController : MonoBehaviour
         _fadeVolume = volume;
     }
 
+    /// <summary>
+    /// Beats of the menu music since the scene started it, on the audio clock.
+    /// </summary>
+    public static float CurrentBeat()
+    {
+        return (float)(AudioDspTimeKeeper.CurrentAudioTime() - _musicStartTime) * kMusicBpm / 60f;
+    }
+
     public static void Quit()
     {
         Application.Quit();
@@ -83,6 +98,7 @@ public class MenuSceneController : MonoBehaviour
 
     protected virtual void Start()
     {
+        _musicStartTime = AudioDspTimeKeeper.CurrentAudioTime();
         _firstMenu.Activate();
     }
 
