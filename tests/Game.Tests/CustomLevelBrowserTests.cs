@@ -45,6 +45,8 @@ public class CustomLevelBrowserTests : IDisposable
 
     public void Dispose()
     {
+        // A save still being written would land in the folder as it is deleted.
+        GlobalAutoLoad.SaveAsync().Wait();
         Host.Reset();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Directory.Delete(_dir, true);
