@@ -9,15 +9,18 @@ public static class UAP_AccessibilityManager
 
 public class AccessibleButton : MonoBehaviour
 {
-    private string _text = "";
+    private string _read;
 
-    /// <summary>Nothing is heard: while the screen reader is on, a new text is logged as it would be read.</summary>
+    /// <summary>
+    /// Nothing is heard: while the screen reader is on, a text other than the one it last read is
+    /// logged as it would be read.
+    /// </summary>
     public void SetCustomText(string itemText)
     {
-        if (UAP_AccessibilityManager.Active && itemText != _text)
+        if (UAP_AccessibilityManager.Active && itemText != _read)
         {
             Debug.Log("Screen reader: " + itemText);
+            _read = itemText;
         }
-        _text = itemText;
     }
 }
