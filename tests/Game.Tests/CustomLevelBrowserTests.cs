@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityStandIn;
 using Xunit;
+using static MenuSceneFixture;
 
 /// <summary>
 /// The menu scene of the example over a custom levels folder: Top Song (with a preview) at the top,
@@ -79,14 +80,6 @@ public class CustomLevelBrowserTests : IDisposable
         Host.Run(2);
         Tap("Submit");
         Host.Run(40);
-    }
-
-    private static void Tap(string action, Vector2? value = null)
-    {
-        Host.SetInput(action, value ?? Vector3.right);
-        Host.Step();
-        Host.SetInput(action, Vector2.zero);
-        Host.Step();
     }
 
     private static void Move(Vector2 direction, int times = 1)
