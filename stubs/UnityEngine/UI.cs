@@ -28,8 +28,9 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Interactable unless it or an enclosing CanvasGroup says otherwise (up to one that ignores its parent groups). Automatic navigation moves
-    /// to the nearest interactable selectable in the direction, as Unity scores them.
+    /// Interactable unless it or an enclosing CanvasGroup says otherwise, up to a group that ignores
+    /// its parent groups. Automatic navigation moves to the nearest interactable selectable in the
+    /// direction, as Unity scores them.
     /// </summary>
     public class Selectable : MonoBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
