@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A pop-up over the menus, opened by OverlayController under its key. While it is open the
-/// canvas below is not interactable, so the overlay's own canvas group ignores its parent groups.
+/// canvas below is not interactable, so the overlay's own canvas group is set to ignore its parent
+/// groups.
 /// </summary>
 public class MenuOverlay : MonoBehaviour
 {
