@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityStandIn;
 using Xunit;
+using static MenuSceneFixture;
 
 /// <summary>
 /// The menu scene of the example over a custom levels folder: Top Song (with a preview) at the top,
@@ -45,6 +46,8 @@ public class CustomLevelBrowserTests : IDisposable
 
     public void Dispose()
     {
+        // A save still being written would land in the folder as it is deleted.
+        GlobalAutoLoad.SaveAsync().Wait();
         Host.Reset();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Directory.Delete(_dir, true);
@@ -77,14 +80,6 @@ public class CustomLevelBrowserTests : IDisposable
         Host.Run(2);
         Tap("Submit");
         Host.Run(40);
-    }
-
-    private static void Tap(string action, Vector2? value = null)
-    {
-        Host.SetInput(action, value ?? Vector3.right);
-        Host.Step();
-        Host.SetInput(action, Vector2.zero);
-        Host.Step();
     }
 
     private static void Move(Vector2 direction, int times = 1)
