@@ -37,6 +37,13 @@ public static class LevelScene
 
     public static void Build()
     {
+        BuildLevel();
+        Host.Add<CustomLevelController>(GameObject.Find("Level"));
+    }
+
+    /// <summary>What a level is played with, the camera first; the level comes from the custom level controller or the editor.</summary>
+    public static GameObject BuildLevel()
+    {
         _shown.Clear();
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 0, -10);
@@ -49,7 +56,11 @@ public static class LevelScene
 
         var hud = new GameObject("Hud");
         Host.Add<CoinUi>(hud, new { _text = Host.Add<TextMeshProUGUI>(new GameObject("Coins")) });
-        Host.Add<InputHelperDisplay>(hud, new { _background = new GameObject("InputHelperBackground").transform });
+        // The input helper strip runs along the bottom of the view.
+        var helperStrip = new GameObject("InputHelperBackground");
+        helperStrip.transform.SetParent(camera.transform, false);
+        helperStrip.transform.localPosition = new Vector3(0, -400, 10);
+        Host.Add<InputHelperDisplay>(hud, new { _background = helperStrip.transform });
         Host.Add<ActionEffectController>(hud, new { _jumpEffect = Sprite("JumpEffect", hud.transform), _attackEffect = Sprite("AttackEffect", hud.transform) });
         var particles = new GameObject("MultiHitParticles");
         Host.Add<MultiHitEnemyParticles>(particles, new
@@ -67,7 +78,7 @@ public static class LevelScene
         Host.Add<LevelController>(level);
         Host.Add<GameController>(level);
         Host.Add<Player>(new GameObject("Player"), new { _jumpAction = new InputAction("jump"), _attackAction = new InputAction("attack") });
-        Host.Add<CustomLevelController>(level);
+        return camera;
     }
 
     private static GameObject JumpTrigger(Transform templates)

@@ -267,14 +267,14 @@ public static class MenuScene
     /// Tags are dropped from shown text, except sprites, which show as [name]; see-through text shows as
     /// spaces and line breaks as " | ".
     /// </summary>
-    private static string Plain(string richText)
+    internal static string Plain(string richText)
     {
         string text = Regex.Replace(richText, "<color=#[0-9A-F]{6}00>(.*?)</color>", m => new string(' ', m.Groups[1].Length));
         text = Regex.Replace(Regex.Replace(text, "<sprite name=\"([^\"]+)\">", "[$1]"), "<[^>]+>", "");
         return Regex.Replace(text, "\n+", " | ");
     }
 
-    private static bool Visible(Component c)
+    internal static bool Visible(Component c)
     {
         for (var t = c.transform; t != null; t = t.parent)
         {
@@ -288,7 +288,7 @@ public static class MenuScene
     }
 
     /// <summary>A line is printed when it changes; a hidden line only once it was shown before.</summary>
-    private static void Show(object key, string line, bool visible, List<string> changes)
+    internal static void Show(object key, string line, bool visible, List<string> changes)
     {
         line = visible ? line : line.Substring(0, line.IndexOf(':') + 1) + " (hidden)";
         bool known = _shown.TryGetValue(key, out var old);

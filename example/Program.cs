@@ -26,13 +26,14 @@ public static class Program
         Host.RegisterScene("platformer", () => { _report = Report; BuildPlatformer(); });
         Host.RegisterScene("menu", () => { _report = MenuScene.Report; MenuScene.Build(); });
         Host.RegisterScene("customlevel", () => { _report = LevelScene.Report; LevelScene.Build(); });
+        Host.RegisterScene("editor", () => { _report = EditorScene.Report; EditorScene.Build(); });
         if (scene == "customlevel")
         {
             CustomLevelController.PathToLoad = args.Length > 1 ? args[1] : null;
         }
         if (!Host.HasScene(scene))
         {
-            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: menu, customlevel <level file>, platformer");
+            Console.Error.WriteLine($"Unknown scene '{scene}'. Scenes: menu, customlevel <level file>, editor, platformer");
             return 2;
         }
         Host.Boot(typeof(GlobalAutoLoad).Assembly, scene);
@@ -71,6 +72,10 @@ public static class Program
                     GameSettings.ById[Enum.Parse<GameSettings.Id>(words[1])].Set(int.Parse(words[2], CultureInfo.InvariantCulture));
                     Host.Step(kFrame);
                     break;
+                case "file":
+                    NativeDialogs.FileDialog.Answer(words.Length > 1 ? line.Trim().Substring(5) : null);
+                    Host.Step(kFrame);
+                    break;
                 case "practice":
                     GameController.PracticeMode = words[1] == "on";
                     break;
@@ -80,7 +85,7 @@ public static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("Input lines: press <action>, release <action>, point <x> <y>, scroll <amount>, setting <id> <value>, practice on|off, wait <frames>, quit");
+                    Console.WriteLine("Input lines: press <action>, release <action>, point <x> <y>, scroll <amount>, setting <id> <value>, practice on|off, file [path], wait <frames>, quit");
                     continue;
             }
             _report();

@@ -5,6 +5,22 @@ public static class UAP_AccessibilityManager
 {
     /// <summary>Off, as on a machine without the screen reader; only a test turns it on.</summary>
     internal static bool Active;
+
+    private static GameObject _focus;
+
+    public static bool IsActive() => Active;
+
+    public static GameObject GetCurrentFocusObject() => _focus;
+
+    /// <summary>Moves the reader's focus to the element; while on, it logs the element as it would read it.</summary>
+    public static void SelectElement(GameObject element, bool voiceOver)
+    {
+        _focus = element;
+        if (Active && voiceOver)
+        {
+            Debug.Log("Screen reader: " + element.name);
+        }
+    }
 }
 
 public class AccessibleButton : MonoBehaviour

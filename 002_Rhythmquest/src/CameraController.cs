@@ -33,8 +33,12 @@ public class CameraController : MonoBehaviour
             return;
         }
 
-        float x = Player.Instance.transform.position.x + _camera.cameraSize.x * 0.4f;
-        transform.position = new Vector3(x, LevelController.Stats.XToCameraY.Get(x), transform.position.z);
+        // While the editor edits, its own camera controller moves the camera.
+        if (!EditorSceneController.EditMode)
+        {
+            float x = Player.Instance.transform.position.x + _camera.cameraSize.x * 0.4f;
+            transform.position = new Vector3(x, LevelController.Stats.XToCameraY.Get(x), transform.position.z);
+        }
         foreach (Interactable interactable in Interactable.All)
         {
             if (interactable.isActiveAndEnabled && InCameraXView(interactable.transform.position.x, 1, true, 100))

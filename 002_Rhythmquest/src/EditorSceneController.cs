@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Rhythmquest;
+using TorvaLix;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The level editor's scene: the level being edited, with its save history, and what the editor's
-/// parts ask of the scene. It starts on a new, empty level.
+/// parts ask of the scene. It starts on a new, empty level. A press on the level (not on the UI)
+/// drags the camera; a right click opens the context menu with the file actions and the switch
+/// between editing and previewing, which plays the level from its start.
 /// </summary>
 public class EditorSceneController : MonoBehaviour
 {
@@ -46,6 +50,11 @@ public class EditorSceneController : MonoBehaviour
 
     public static event Action<bool> EditModeChanged;
 
+    /// <summary>
+    /// The camera and the level take input while no menu is open and no scene is loading.
+    /// </summary>
+    public static bool CanDoMainActions => !EditorContextMenu.Showing && !SceneTransitioner.IsTransitioning;
+
     public static EditorStateHistory StateHistory => _instance._history;
 
     public static EditorState State => StateHistory.State;
@@ -63,7 +72,25 @@ public class EditorSceneController : MonoBehaviour
     public static void SetEditMode(bool editMode)
     {
         _instance._editMode = editMode;
+        if (editMode)
+        {
+            MusicController.StopMusic();
+            RefreshLevel();
+        }
+        else
+        {
+            MusicController.Load(State.Music);
+            GameController.StartLevel(State.EditingChart);
+        }
         EditModeChanged?.Invoke(editMode);
+    }
+
+    /// <summary>
+    /// A camera scroll or drag closes the context menu.
+    /// </summary>
+    public static void OnScrollStart()
+    {
+        EditorContextMenu.Hide();
     }
 
     /// <summary>
@@ -141,9 +168,61 @@ public class EditorSceneController : MonoBehaviour
         };
     }
 
+    private static List<EditorContextMenuItem.Data> MenuItems()
+    {
+        EditorContextMenuItem.Data Item(string key, Action callback, bool disabled = false) =>
+            new EditorContextMenuItem.Data { Text = GlobalAutoLoad.Translate(key), Callback = callback, Disabled = disabled };
+
+        return new List<EditorContextMenuItem.Data>
+        {
+            Item("editor_menu_save", async () => await EditorCommon.Save(), StateHistory.IsSaved && StateHistory.SavePath != null),
+            Item("editor_menu_saveas", async () => await EditorCommon.SaveAs()),
+            Item("editor_menu_load", EditorCommon.Load),
+            Item("editor_menu_export", async () => await EditorCommon.ExportLevel()),
+            Item("editor_menu_loadmusic", LoadMusic),
+            Item(EditMode ? "editor_menu_preview" : "editor_menu_edit", () => SetEditMode(!EditMode)),
+        };
+    }
+
+    /// <summary>
+    /// The chosen music becomes the level's.
+    /// </summary>
+    private static async void LoadMusic()
+    {
+        EditorState.MusicData? music = await EditorCommon.LoadMusic();
+        if (music != null)
+        {
+            State.Music = music.Value;
+            RefreshLevel();
+        }
+    }
+
     protected virtual void Awake()
     {
         _instance = this;
         _history.InitWithState(EditorState.FromProto(new EditorStateProto(), true), null);
+    }
+
+    protected virtual void Start()
+    {
+        RefreshLevel();
+    }
+
+    protected virtual void Update()
+    {
+        GameInputActions.UIActions ui = InputSchemeManager.InputActions.UI;
+        if (ui.RightClick.triggered && CanDoMainActions)
+        {
+            EditorContextMenu.Show(ui.Point.ReadValue<Vector2>(), MenuItems());
+        }
+
+        if (ui.Click.triggered && !EventSystem.current.IsPointerOverGameObject())
+        {
+            EditorCameraController.StartDrag();
+        }
+        else if (ui.Click.ReadValue<float>() <= 0.5f)
+        {
+            EditorCameraController.StopDrag();
+        }
     }
 }

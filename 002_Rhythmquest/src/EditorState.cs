@@ -47,7 +47,7 @@ public class EditorState
         public Texture2D BannerTexture;
     }
 
-    public MusicData Music { get; private set; }
+    public MusicData Music { get; set; }
 
     public LevelMetadata LevelData { get; private set; }
 

@@ -77,16 +77,21 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the level for the menu. A level that was not abandoned keeps its banked coins in the
-    /// save data when they beat the best so far.
+    /// Leaves the level for the menu; the editor's preview goes back to editing instead. A level
+    /// that was not abandoned keeps its banked coins in the save data when they beat the best so far.
     /// </summary>
     public static void EndLevel(bool abandoned)
     {
-        _instance._ending = true;
         foreach (Interactable interactable in Interactable.All)
         {
             interactable.Despawn();
         }
+        if (EditorSceneController.Exists)
+        {
+            EditorSceneController.SetEditMode(true);
+            return;
+        }
+        _instance._ending = true;
         if (!abandoned && !PracticeMode)
         {
             var coins = SaveData.Current.NormalScores.CustomLevelCoins;

@@ -57,6 +57,8 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; private set; }
 
+        public bool IsPointerOverGameObject() => _hovered != null;
+
         public void SetSelectedGameObject(GameObject selected)
         {
             if (selected == currentSelectedGameObject)

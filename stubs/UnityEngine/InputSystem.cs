@@ -52,6 +52,9 @@ namespace UnityEngine.InputSystem
             return (T)(object)v;
         }
 
+        /// <summary>The device's value for an action name, whether or not an action reads it.</summary>
+        internal static Vector2 DeviceValue(string name) => _values.TryGetValue(name, out var value) ? value : Vector2.zero;
+
         internal static void SetDeviceValue(string name, Vector2 value)
         {
             _values.TryGetValue(name, out var old);

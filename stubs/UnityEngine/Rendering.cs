@@ -54,6 +54,12 @@ namespace UnityEngine
 
     }
 
+    /// <summary>A screen-space canvas: it covers the screen.</summary>
+    public class Canvas : Behaviour
+    {
+        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
+    }
+
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;

@@ -167,13 +167,15 @@ namespace TMPro
         /// <summary>As of the last mesh update.</summary>
         public float renderedWidth { get; private set; }
 
+        /// <summary>The width the text needs, from the text as it is now.</summary>
+        public float preferredWidth => Regex.Replace(Regex.Replace(text, "<sprite[^>]*>", "#"), "<[^>]*>", "").Length * kCharacterWidth;
+
         /// <summary>An inactive text's mesh is rebuilt only when ignoreActiveState is set.</summary>
         public void ForceMeshUpdate(bool ignoreActiveState = false)
         {
             if (ignoreActiveState || isActiveAndEnabled)
             {
-                string shown = Regex.Replace(Regex.Replace(text, "<sprite[^>]*>", "#"), "<[^>]*>", "");
-                renderedWidth = shown.Length * kCharacterWidth;
+                renderedWidth = preferredWidth;
             }
         }
     }

@@ -29,6 +29,7 @@ public class LevelObjectsTests : IDisposable
 
     public void Dispose()
     {
+        GlobalAutoLoad.SaveAsync().Wait();
         Host.Reset();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
         Directory.Delete(_dir, true);
@@ -50,6 +51,18 @@ public class LevelObjectsTests : IDisposable
     }
 
     private void Play(params (Rhythmquest.EventType, float)[] events) => Play(new float[0], null, events);
+
+    /// <summary>Opens a level of these events in the example's editor scene.</summary>
+    private static void Edit(params (Rhythmquest.EventType, float)[] events)
+    {
+        Host.RegisterScene("editor", EditorScene.Build);
+        Host.Boot(typeof(GlobalAutoLoad).Assembly, "editor");
+        var chart = new DifficultyChart();
+        chart.Events.AddRange(events.Select(e => new EventDataProto { Type = e.Item1, Beat = e.Item2 }));
+        var state = new EditorStateProto { NormalChart = chart, Music = new Rhythmquest.MusicData { Bpm = 120 } };
+        EditorSceneController.StateHistory.InitWithState(EditorState.FromProto(state, true), null);
+        Host.Run(2);
+    }
 
     private static void RunToBeat(float beat) => Host.RunUntil(() => MusicController.CurrentBeat() >= beat - 0.02f, 2000);
 
@@ -102,8 +115,7 @@ public class LevelObjectsTests : IDisposable
     [Fact]
     public void HelperDotsFollowTheJumpArcInTheEditorWiderInWaterNarrowerInSpeedSections()
     {
-        Play(new float[0], () => Host.Add<EditorSceneController>(new GameObject("Editor")),
-            (Rhythmquest.EventType.NormalJump, 2), (Rhythmquest.EventType.WaterStart, 7), (Rhythmquest.EventType.NormalJumpUp, 8), (Rhythmquest.EventType.WaterEnd, 9),
+        Edit((Rhythmquest.EventType.NormalJump, 2), (Rhythmquest.EventType.WaterStart, 7), (Rhythmquest.EventType.NormalJumpUp, 8), (Rhythmquest.EventType.WaterEnd, 9),
             (Rhythmquest.EventType.SpeedStart, 11), (Rhythmquest.EventType.JumpTutorial, 12));
         var triggers = Host.FindAll<JumpActionEffectTrigger>().Where(t => t.EditorData != null).OrderBy(t => t.Callback.InteractionBeat()).ToArray();
         float[] Beats(JumpActionEffectTrigger t) => t.HelperRenderers.Select(d => LevelController.Stats.XToBeat(d.transform.position.x, false)).ToArray();
@@ -247,9 +259,9 @@ public class LevelObjectsTests : IDisposable
         GameController.PracticeMode = true;
         GameSettings.ById[GameSettings.Id.SectionLock].Set(1);
         Play(new[] { 0, 3f }, null, (Rhythmquest.EventType.LevelEnd, 5));
-        RunToBeat(5.1f);
+        RunToBeat(4.9f);
+        Assert.True(Host.RunUntil(() => MusicController.Respawning, 10));
         GameSettings.ById[GameSettings.Id.SectionLock].Set(0);
-        Assert.True(MusicController.Respawning);
         Assert.True(Host.RunUntil(() => MusicController.IsPlaying));
         Assert.Equal(1, MusicController.CurrentBeat(), 0);
 
@@ -262,9 +274,10 @@ public class LevelObjectsTests : IDisposable
     [Fact]
     public void InTheEditorTheLevelEndStopsThePlayingMusicAtItsBeat()
     {
-        Play(new float[0], () => Host.Add<EditorSceneController>(new GameObject("Editor")), (Rhythmquest.EventType.LevelEnd, 3));
-        RunToBeat(3.1f);
-        Assert.False(MusicController.IsPlaying);
+        Edit((Rhythmquest.EventType.LevelEnd, 3));
+        MusicController.Load(EditorSceneController.State.Music);
+        MusicController.PlayFrom(2);
+        Assert.True(Host.RunUntil(() => !MusicController.IsPlaying, 120));
         Assert.InRange(MusicController.CurrentBeat(), 3, 3.1f);
         Assert.False(_menuLoaded);
     }
