@@ -22,7 +22,8 @@ public class LevelController : MonoBehaviour
     {
         var events = state.EditingChart.Events;
         Stats = new LevelStats(state.EditingChart, state.Music.Bpm);
-        EndBeat = events.Where(e => e.Type == Rhythmquest.EventType.LevelEnd).Select(e => e.Beat).DefaultIfEmpty(events.Select(e => e.Beat).DefaultIfEmpty(0).Max()).First();
+        Rhythmquest.EventDataProto end = events.FirstOrDefault(e => e.Type == Rhythmquest.EventType.LevelEnd);
+        EndBeat = end?.Beat ?? events.Select(e => e.Beat).DefaultIfEmpty(0).Max();
         LevelGenerator.Generate(state.EditingChart);
     }
 
