@@ -89,6 +89,10 @@ public static class Program
                     continue;
             }
             _report();
+            if (Host.HasQuit)
+            {
+                return 0;
+            }
         }
         return 0;
     }

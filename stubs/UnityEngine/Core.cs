@@ -101,7 +101,12 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL: " + url);
         }
 
-        public static void Quit() => Debug.Log("Application.Quit");
+        /// <summary>Logged; the start ends after this frame (Host.HasQuit).</summary>
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            Host.HasQuit = true;
+        }
     }
 
     public struct RefreshRate

@@ -252,6 +252,8 @@ public class CustomLevelBrowserTests : IDisposable
         Assert.Equal(SaveData.LevelStatus.Played, SaveData.Current.NormalScores.CustomLevelStatuses[key]);
         Assert.Equal("Three", Selected);
         Assert.Equal(new[] { "Pack (3) v", "Inner (1) v", "Three" }, Rows().Skip(2).Take(3));
+        // Unloading the menu scene (QuitButton takes its listener off its Button) logs nothing.
+        Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
     }
 
     [Fact]

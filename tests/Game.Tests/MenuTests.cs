@@ -66,6 +66,7 @@ public class MenuTests : MenuSceneFixture
         Assert.Equal(1, quit.alpha);
         Press(quit);
         Assert.Equal(1, Logged("Application.Quit"));
+        Assert.True(Host.HasQuit);
     }
 
     [Fact]
