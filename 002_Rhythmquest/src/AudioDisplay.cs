@@ -24,6 +24,8 @@ public class AudioDisplay : MonoBehaviour
     public void LoadClip(AudioClip clip)
     {
         _clip = clip;
+        // A new clip is redrawn even where its visible sample range matches the old one's.
+        _startSample = -1;
         if (_clip == null)
             return;
 

@@ -259,7 +259,7 @@ public class CustomLevelBrowser : MenuController {
             if (_buttonDatas[i].Data is FolderData folderData) {
                 // A folder is opened when its row range, measured the same way as in ToggleFolder,
                 // reaches the target row.
-                if (!_buttonDatas[i].IsOpen && i + folderData.TotalLevelCount + folderData.Subfolders.Length >= index) {
+                if (!_buttonDatas[i].IsOpen && i + RowCount(folderData) >= index) {
                     ToggleFolder(i);
                 }
             }
@@ -506,6 +506,10 @@ public class CustomLevelBrowser : MenuController {
         ((DownloadHandlerAudioClip)request.downloadHandler).streamAudio = true;
 
         await request.SendWebRequest();
+        // A selection made while this loaded has started its own preview.
+        if (_buttonDatas[_selectedIndex].Data != data) {
+            return;
+        }
         AudioClip clip = DownloadHandlerAudioClip.GetContent(request);
         // Menu music is faded out only once a preview clip is ready, and faded back whenever there
         // is no preview.
@@ -605,16 +609,24 @@ public class CustomLevelBrowser : MenuController {
         // Opening lowers HideCount and closing raises it, so a nested row only shows when every
         // enclosing folder is open.
         int hideCountDelta = _buttonDatas[buttonIndex].IsOpen ? -1 : 1;
-        // The affected range is this row plus TotalLevelCount plus the number of direct subfolder
-        // rows. This relies on AddButtonsForFolder writing a folder's rows as one contiguous block
-        // after it. With 3 levels and 1 subfolder, rows buttonIndex+1 to buttonIndex+4 change.
-        for (int i = buttonIndex + 1; i <= buttonIndex + folderData.TotalLevelCount + folderData.Subfolders.Length; i++) {
+        // The affected range is this row's whole block, nested subfolders' rows included. This
+        // relies on AddButtonsForFolder writing a folder's rows as one contiguous block after it.
+        // With 2 levels and 1 subfolder holding 1 level, rows buttonIndex+1 to buttonIndex+4 change.
+        for (int i = buttonIndex + 1; i <= buttonIndex + RowCount(folderData); i++) {
             _buttonDatas[i].HideCount += hideCountDelta;
         }
 
         _buttons[buttonIndex].ShowArrow(_buttonDatas[buttonIndex].IsOpen);
 
         UpdateButtons(false);
+    }
+
+    /// <summary>
+    /// Rows in a folder's block after its own row: its levels, and each subfolder's row followed
+    /// by that subfolder's block.
+    /// </summary>
+    static int RowCount(FolderData folderData) {
+        return folderData.Levels.Length + folderData.Subfolders.Sum(subfolder => 1 + RowCount(subfolder));
     }
 
     void OpenLevelFolder() {

@@ -371,7 +371,7 @@ public class MultiHitEnemy : Interactable, IEditorHighlightable, IEditorEventDat
         _offbeatDiamond.sprite = _diamondSprites[_diamondIndex];
         // The diamond shows only when this hit's offbeat flag matches the OffbeatDiamondBeat
         // setting and diamonds are set to Show.All.
-        _offbeatDiamond.enabled = Offbeats[0] == GameSettings.GetBool(GameSettings.Id.OffbeatDiamondBeat) &&
+        _offbeatDiamond.enabled = Offbeats[_nextHitIndex] == GameSettings.GetBool(GameSettings.Id.OffbeatDiamondBeat) &&
                                   (GameSettings.GetInt(GameSettings.Id.OffbeatDiamonds) == (int)Show.All);
 
         _offbeatDiamondHelper1.transform.SetLocalPositionY(Eighth ? 20 : 12);

@@ -85,7 +85,7 @@ public class VerifiedArtist
         if (_cachedList == null || forceRefresh)
         {
             // Download the CSV file
-            var webRequest = UnityWebRequest.Get(kUrl);
+            using var webRequest = UnityWebRequest.Get(kUrl);
             await webRequest.SendWebRequest();
 
             if (webRequest.result != UnityWebRequest.Result.Success)

@@ -90,12 +90,8 @@ public class BpmAnalyzerTests
         Assert.Equal(expectedFrames * 256, imaginary.Length);
     }
 
-    /// <summary>
-    /// The frame's windowed samples go into both the real and the imaginary FFT input, so each
-    /// frame is NWaves' real FFT of the first half of the windowed frame with every sample twice.
-    /// </summary>
     [Fact]
-    public void StftFrameIsTheRealFftOfItsFirstHalfWithEachSampleTwice()
+    public void StftFrameIsTheRealFftOfTheWindowedFrame()
     {
         var x = Enumerable.Range(0, 300).Select(i => (float)Math.Sin(i * 0.3) + i % 5 * 0.1f).ToArray();
         var stft = new StftBurst(256, 8);
@@ -103,14 +99,14 @@ public class BpmAnalyzerTests
         stft.Dispose();
 
         var window = Window.OfType(WindowType.Hann, 256);
-        var doubled = new float[256];
-        for (int n = 0; n < 128; n++)
+        var frame = new float[256];
+        for (int n = 0; n < 256; n++)
         {
-            doubled[2 * n] = doubled[2 * n + 1] = x[8 + n] * window[n];
+            frame[n] = x[8 + n] * window[n];
         }
         var re = new float[129];
         var im = new float[129];
-        new RealFft(256).Direct(doubled, re, im);
+        new RealFft(256).Direct(frame, re, im);
 
         for (int k = 0; k <= 128; k++)
         {

@@ -141,6 +141,27 @@ public class CustomLevelBrowserTests : IDisposable
     }
 
     [Fact]
+    public void AFolderTwoDeepOpensItsWholeBlockAndALevelPlayedAtItsEndIsShownNextTime()
+    {
+        Level("Four", "Pack/Inner/Deep/Four.rql");
+        MenuButton.ClickHandler("back");
+        Host.Run(40);
+        Tap("Submit");
+        Host.Run(40);
+        Move(Vector3.down);
+        Move(Vector3.right);
+        Assert.Equal(new[] { "Pack (4) v", "Inner (2) >", "One", "Two", "broken.rql" }, Rows().Skip(2).Take(5));
+
+        Move(Vector3.down, 3);
+        Tap("Submit");
+        Host.Run(3);
+        CustomLevelBrowser.OpenFolderPaths.Clear();
+        OpenBrowser();
+        Assert.Equal("Two", Selected);
+        Assert.Equal(new[] { "Pack (4) v", "Inner (2) >", "One", "Two" }, Rows().Skip(2).Take(4));
+    }
+
+    [Fact]
     public void ThePanelShowsEachKindOfRow()
     {
         Assert.Equal("Empty", Panel("folderName"));

@@ -48,7 +48,7 @@ public class EditorTests : IDisposable
         Directory.Delete(_dir, true);
     }
 
-    private string Wav(string name, int seconds)
+    private string Wav(string name, int seconds, short level = 16000)
     {
         using var stream = new MemoryStream();
         using var w = new BinaryWriter(stream);
@@ -58,7 +58,7 @@ public class EditorTests : IDisposable
         w.Write("data".ToCharArray()); w.Write(samples * 2);
         for (int i = 0; i < samples; i++)
         {
-            w.Write((short)(i % 80 < 40 ? 16000 : -16000));
+            w.Write((short)(i % 80 < 40 ? level : -level));
         }
         File.WriteAllBytes(Path.Combine(_dir, name), stream.ToArray());
         return Path.Combine(_dir, name);
@@ -230,7 +230,7 @@ public class EditorTests : IDisposable
     }
 
     [Fact]
-    public void TheWaveformShowsTheVisibleMusicAndRedrawsOnlyWhenThatChanges()
+    public void TheWaveformShowsTheVisibleMusicAndRedrawsOnlyWhenThatOrTheClipChanges()
     {
         var texture = (Texture2D)Host.FindAll<MeshRenderer>().Single().sharedMaterial.mainTexture;
         var pixels = texture.GetPixelData<byte>(0);
@@ -247,6 +247,12 @@ public class EditorTests : IDisposable
         int beat0 = Mathf.RoundToInt(-left / width * texture.width);
         Assert.Equal(0, pixels[middle + beat0 - 10]);
         Assert.Equal(255, pixels[middle + beat0 + 10]);
+        // Another clip at the same rate is drawn anew over the same view.
+        var drawn = pixels.ToArray();
+        music.Clip = Answer(EditorCommon.LoadMusic(), Wav("quiet.wav", 4, 2000)).Value.Clip;
+        EditorSceneController.State.Music = music;
+        Host.Run(2);
+        Assert.NotEqual(drawn, pixels.ToArray());
 
         pixels[middle] = 7;
         Host.Run(2);

@@ -155,8 +155,13 @@ namespace NWaves.Transforms
 
                 var stftOffset = stftIndex * _fftSize;
 
-                NativeArray<float>.Copy(block, _real, _fftSize);
-                NativeArray<float>.Copy(block, _imag, _fftSize);
+                // The real FFT packs even samples into the real part and odd samples into the
+                // imaginary part of the half-size complex FFT.
+                for (int i = 0, k = 0; i < _fftFftSize; i++)
+                {
+                    _real[i] = block[k++];
+                    _imag[i] = block[k++];
+                }
 
                 #region FFT
 
