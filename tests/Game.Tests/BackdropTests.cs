@@ -7,7 +7,7 @@ using Xunit;
 public class BackdropTests
 {
     /// <summary>A 1000x600 screen: the pixel perfect camera shows 500x300 half-extents at one pixel per unit.</summary>
-    private static SpriteRenderer Build(SpriteDrawMode drawMode)
+    private static SpriteRenderer Build(SpriteDrawMode drawMode, object fields = null)
     {
         Host.Reset();
         Screen.width = 1000;
@@ -21,7 +21,7 @@ public class BackdropTests
         var renderer = Host.Add<SpriteRenderer>(go);
         renderer.sprite = sprite;
         renderer.drawMode = drawMode;
-        Host.Add<Backdrop>(go);
+        Host.Add<Backdrop>(go, fields);
         Host.Step();
         return renderer;
     }
@@ -54,5 +54,20 @@ public class BackdropTests
         Near(new Vector3(0, 27, 0), renderer.transform.position);
         Assert.Equal(Vector3.one, renderer.transform.localScale);
         Assert.Null(renderer.sprite.GetVertexAttribute(VertexAttribute.TexCoord0));
+    }
+
+    [Fact]
+    public void PulsingAlphaSwingsBetweenItsMinimumAndMaximum()
+    {
+        var renderer = Build(SpriteDrawMode.Simple, new { _pulseDuration = 1f, _pulseMin = 0.2f, _pulseMax = 1f });
+        float low = 1, high = 0;
+        for (int i = 0; i < 60; i++)
+        {
+            Host.Step();
+            low = Mathf.Min(low, renderer.color.a);
+            high = Mathf.Max(high, renderer.color.a);
+        }
+        Assert.Equal(0.2f, low, 2);
+        Assert.Equal(1f, high, 2);
     }
 }

@@ -18,7 +18,8 @@ public class LibraryTests
         {
             Host.Step();
             double now = AudioDspTimeKeeper.CurrentAudioTime();
-            Assert.True(now >= last);
+            // From the first frame the fitted clock moves on with real time, neither stalling nor jumping.
+            Assert.InRange(now - last, i == 0 ? 0 : 0.9 / 60, i == 0 ? double.MaxValue : 1.1 / 60);
             Assert.True(System.Math.Abs(now - AudioSettings.dspTime) < 0.05);
             last = now;
         }

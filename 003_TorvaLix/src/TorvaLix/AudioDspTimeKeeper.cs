@@ -47,12 +47,13 @@ namespace TorvaLix
         protected virtual void Start()
         {
             AudioSettings.OnAudioConfigurationChanged += ResetAudio;
-            // Fills the window at once, so the fitted clock is used from the first frame instead
-            // of after kCount fixed steps.
+            // Fills the window at once with a history at slope 1 that ends now, one fixed step
+            // apart, so the fitted clock is used from the first frame instead of after kCount fixed
+            // steps, and the first real samples only refine it.
             for (int i = 0; i < kCount; i++)
             {
-                _frameTimes.Add(Time.realtimeSinceStartupAsDouble);
-                _audioTimes.Add(AudioSettings.dspTime);
+                _frameTimes.Add(Time.realtimeSinceStartupAsDouble - (kCount - 1 - i) * Time.fixedDeltaTime);
+                _audioTimes.Add(AudioSettings.dspTime - (kCount - 1 - i) * Time.fixedDeltaTime);
             }
 
             UpdateRegression();
