@@ -460,7 +460,7 @@ public static class BackdropMetadata
         public float OpaqueBelow;
         /// <summary>
         /// Height above which the layer is fully opaque. It can be negative (-1 in several rows) or
-        /// smaller than OpaqueBelow. The shown code does not normalise either case, so any
+        /// smaller than OpaqueBelow. Nothing here normalises either case, so any
         /// interpolation between the two heights must handle an empty or inverted range, including
         /// a zero-width one when both are equal.
         /// </summary>

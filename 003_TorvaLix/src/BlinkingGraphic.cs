@@ -14,14 +14,14 @@ public class BlinkingGraphic : MonoBehaviour
 
     private Graphic _graphic;
 
-    protected void ConstructBlinkingText()
+    protected void ConstructBlinkingGraphic()
     {
         _graphic = this.GetRequiredComponent<Graphic>();
     }
 
     protected virtual void Awake()
     {
-        ConstructBlinkingText();
+        ConstructBlinkingGraphic();
     }
 
     protected virtual void Update()

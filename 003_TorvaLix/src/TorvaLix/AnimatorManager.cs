@@ -38,8 +38,7 @@ namespace TorvaLix
         /// </summary>
         public void Play(string state, Transition transition = Transition.DontRepeat, string nextState = null, float progress = 0)
         {
-            var mode1 = transition == Transition.DontRepeat;
-            if (mode1 && _state == state)
+            if (transition == Transition.DontRepeat && _state == state)
             {
                 return;
             }
@@ -64,7 +63,6 @@ namespace TorvaLix
             _nextState = nextState;
             // Update only needs to run while a follow-up state is queued.
             enabled = _nextState != null;
-            return;
         }
 
         public void PlayAndResume(string state, Transition transition = Transition.DontRepeat)

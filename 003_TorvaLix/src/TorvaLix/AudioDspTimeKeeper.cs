@@ -99,26 +99,26 @@ namespace TorvaLix
             }
 
             double frameTimeAvg = 0;
-            foreach (var val in _instance._frameTimes)
+            foreach (var val in _frameTimes)
             {
                 frameTimeAvg += val;
             }
 
             double audioTimeAvg = 0;
-            foreach (var val in _instance._audioTimes)
+            foreach (var val in _audioTimes)
             {
                 audioTimeAvg += val;
             }
 
-            frameTimeAvg /= _instance._frameTimes.Count;
-            audioTimeAvg /= _instance._audioTimes.Count;
+            frameTimeAvg /= _frameTimes.Count;
+            audioTimeAvg /= _audioTimes.Count;
 
             double variance = 0;
             double covariance = 0;
             for (int i = 0; i < kCount; i++)
             {
-                variance += (_instance._frameTimes[i] - frameTimeAvg) * (_instance._frameTimes[i] - frameTimeAvg);
-                covariance += (_instance._frameTimes[i] - frameTimeAvg) * (_instance._audioTimes[i] - audioTimeAvg);
+                variance += (_frameTimes[i] - frameTimeAvg) * (_frameTimes[i] - frameTimeAvg);
+                covariance += (_frameTimes[i] - frameTimeAvg) * (_audioTimes[i] - audioTimeAvg);
             }
 
             // If all frame times are equal the variance is zero, and the slope falls back to 1

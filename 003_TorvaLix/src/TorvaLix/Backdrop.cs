@@ -161,7 +161,7 @@ namespace TorvaLix {
 			if (_pulseDuration <= 0) {
 				return;
 			}
-			float time = Time.unscaledTime * 1 / _pulseDuration + _pulseOffset;
+			float time = Time.unscaledTime / _pulseDuration + _pulseOffset;
 			// Cosine pulse starting at the minimum; for min 0.2, max 1 and offset 0 it goes 0.2 at
 			// t=0, 1.0 at half a period, 0.6 at a quarter.
 			float alpha = -Mathf.Cos (time * 2 * Mathf.PI) * (_pulseMax - _pulseMin) * 0.5f + ((_pulseMin + _pulseMax) * 0.5f);

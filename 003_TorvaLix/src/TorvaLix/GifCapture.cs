@@ -46,8 +46,7 @@ namespace TorvaLix
 
         private void Screenshot()
         {
-            var dir = System.IO.Directory.Exists("GifCapture");
-            if (!dir)
+            if (!System.IO.Directory.Exists("GifCapture"))
             {
                 System.IO.Directory.CreateDirectory("GifCapture");
             }
@@ -57,7 +56,7 @@ namespace TorvaLix
             // so later scans resume where the last one stopped.
             while (true)
             {
-                fileName = $"GifCapture/screenshot_{_instance._index.ToString("0000")}.png";
+                fileName = $"GifCapture/screenshot_{_index.ToString("0000")}.png";
                 // Names have four digits, so capture stops after 9999.
                 if (_index > 9999)
                 {
@@ -65,8 +64,7 @@ namespace TorvaLix
                     return;
                 }
 
-                var exists = System.IO.File.Exists(fileName);
-                if (!exists)
+                if (!System.IO.File.Exists(fileName))
                 {
                     break;
                 }

@@ -262,12 +262,12 @@ namespace TorvaLix {
 			results.AddRange (_uniqueHits.Values);
 		}
 
-		protected void ConstructPlatformerMovement () {
+		protected void ConstructPlatformerPhysics () {
 			_collider = this.GetRequiredComponent<Collider2D> ();
 		}
 
 		protected virtual void Awake () {
-			ConstructPlatformerMovement ();
+			ConstructPlatformerPhysics ();
 		}
 	}
 }
