@@ -112,20 +112,20 @@ public class AudioDisplay : MonoBehaviour
         end += EditorSceneController.State.Music.MusicStartTime;
 
         // Clip time in seconds to sample index, e.g. 44100 Hz at 2.5 s gives sample 110250.
-        var start2 = Mathf.RoundToInt(_clip.frequency * start);
-        var end2 = Mathf.RoundToInt(_clip.frequency * end);
+        var startSample = Mathf.RoundToInt(_clip.frequency * start);
+        var endSample = Mathf.RoundToInt(_clip.frequency * end);
 
         // avoid unnecessary computation
-        if (_startSample == start2 && _endSample == end2)
+        if (_startSample == startSample && _endSample == endSample)
             return;
 
-        _startSample = start2;
-        _endSample = end2;
+        _startSample = startSample;
+        _endSample = endSample;
 
         // Writes go straight into the texture's pixel buffer for mip level 0.
         var data = _texture.GetPixelData<byte>(0);
 
-        WaveformRenderer.Render(_texture, data, _clip, _clipData, start2, end2);
+        WaveformRenderer.Render(_texture, data, _clip, _clipData, startSample, endSample);
     }
 
     /// <summary>

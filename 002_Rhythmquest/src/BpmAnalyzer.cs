@@ -81,7 +81,7 @@ public class BpmAnalyzer
         var toReturn = new DiscreteSignal(clip.frequency, absoluted);
         // Half a second of zeros on both ends gives the onset stage and comb filters room before
         // the first and after the last note.
-        var silence = DiscreteSignal.Constant(0, Mathf.RoundToInt(clip.frequency * 0.5f), clip.frequency);
+        var silence = DiscreteSignal.Constant(0, Mathf.RoundToInt(clip.frequency * kSilenceDuration), clip.frequency);
         toReturn = silence.Concatenate(toReturn).Concatenate(silence);
 
         absoluted.Dispose();
@@ -265,7 +265,7 @@ public class BpmAnalyzer
         public void Execute(int i)
         {
             // Adding 1 keeps log10 at 0 for silence and non-negative for the rectified input.
-            output[i] = Mathf.Log10(1f * input[i] + 1);
+            output[i] = Mathf.Log10(input[i] + 1);
         }
     }
 
@@ -292,7 +292,7 @@ public class BpmAnalyzer
             int offset = i * signal.Length;
             // Seconds per beat is 60 / bpm; e.g. 120 bpm gives 0.5 s. Delays of one, two and four
             // beats are summed so regular pulses reinforce.
-            var beatDuration = BpmAnalyzer.kMinBpm / bpm;
+            var beatDuration = 60f / bpm;
             var beatDurationSamples = (int)math.round(beatDuration * samplingRate);
             var twoBeatDurationSamples = (int)math.round(beatDuration * 2 * samplingRate);
             var fourBeatDurationSamples = (int)math.round(beatDuration * 4 * samplingRate);
@@ -389,7 +389,7 @@ public class BpmAnalyzer
 
         int offset = bpmIndex * length;
 
-        float beatDuration = kMinBpm / bpm;
+        float beatDuration = 60f / bpm;
         int beatDurationSamples = Mathf.RoundToInt(beatDuration * samplingRate);
         NativeArray<float> strengths = new NativeArray<float>(length, Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
         NativeArray<float> maxes = new NativeArray<float>(length, Allocator.TempJob, NativeArrayOptions.UninitializedMemory);
@@ -564,7 +564,7 @@ public class BpmAnalyzer
                 localSum += signal[j];
             }
             float localMean = localSum / (tMeanEnd - tMeanStart + 1);
-            float localMaximum = math.select(0f, signal[i], signal[i] == localMax); ;
+            float localMaximum = math.select(0f, signal[i], signal[i] == localMax);
 
             means[i] = localMean;
             maxes[i] = localMaximum;

@@ -106,12 +106,9 @@ public class CustomLevelBrowser : MenuController {
 
         //Do all actions for this folder
         foreach (LevelData levelData in folderData.Levels) {
-            // Local copy so each closure plays its own level.
-            LevelData data = levelData;
-
             _buttonDatas.Add(new ButtonData() {
                 Action = () => {
-                    PlayLevel(data);
+                    PlayLevel(levelData);
                 },
                 Data = levelData,
                 HideCount = levelData.Depth,
@@ -384,8 +381,8 @@ public class CustomLevelBrowser : MenuController {
         return new FolderData {
             Name = new DirectoryInfo(path).Name,
             Path = path,
-            Subfolders = folderDatas.ToArray(),
-            Levels = levelDatas.ToArray(),
+            Subfolders = folderDatas,
+            Levels = levelDatas,
             TotalLevelCount = totalLevelCount,
             Depth = depth,
         };

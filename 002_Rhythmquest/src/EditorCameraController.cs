@@ -271,7 +271,7 @@ public class EditorCameraController : MonoBehaviour
             if (_cameraWorldDragPoint != null)
             {
                 // A drag takes over from any warp tween still moving the camera.
-                LeanTween.cancel(_instance._tweenId);
+                LeanTween.cancel(_tweenId);
                 
                 var mousePos = (Vector3)InputSchemeManager.InputActions.UI.Point.ReadValue<Vector2>();
                 mousePos.z = 1;

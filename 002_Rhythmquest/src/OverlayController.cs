@@ -31,10 +31,9 @@ public class OverlayController : MonoBehaviour
 
     protected virtual void Start()
     {
-        MenuOverlay[] componentsInChildren = _uiCanvasGroup.GetComponentsInChildren<MenuOverlay>(includeInactive: true);
-        _allOverlays = new Dictionary<string, MenuOverlay>(componentsInChildren.Length);
-        MenuOverlay[] array = componentsInChildren;
-        foreach (MenuOverlay menuOverlay in array)
+        MenuOverlay[] overlays = _uiCanvasGroup.GetComponentsInChildren<MenuOverlay>(includeInactive: true);
+        _allOverlays = new Dictionary<string, MenuOverlay>(overlays.Length);
+        foreach (MenuOverlay menuOverlay in overlays)
         {
             // Dictionary.Add throws on a duplicate key, so every overlay under the canvas needs a
             // distinct Key.

@@ -59,33 +59,33 @@ public class RespawnMedalUi : MonoBehaviour
         _respawnsText.GetComponent<FontSwitcher>()?.LateUpdate();
         _respawnsText.ForceMeshUpdate(ignoreActiveState: true);
         float renderedWidth = _respawnsText.renderedWidth;
-        float num = 0f;
+        float medalWidth = 0f;
         if (_medalIcon != null)
         {
             if (_medalIcon.Type == MedalIcon.MedalType.None)
             {
-                _medalIcon.gameObject.SetActive(value: false);
+                _medalIcon.gameObject.SetActive(false);
             }
             else
             {
-                _medalIcon.gameObject.SetActive(value: true);
-                num = _medalIcon.GetRequiredComponent<RectTransform>().sizeDelta.x;
+                _medalIcon.gameObject.SetActive(true);
+                medalWidth = _medalIcon.GetRequiredComponent<RectTransform>().sizeDelta.x;
             }
         }
 
         // Centres text plus medal as one group, e.g. text 60 and medal 20 give total 80, text at x
         // -10 and medal at x 30.
-        float num2 = renderedWidth + num;
-        float x = 0.5f * (renderedWidth - num2);
-        float x2 = 0.5f * (num2 - num);
+        float totalWidth = renderedWidth + medalWidth;
+        float textX = 0.5f * (renderedWidth - totalWidth);
+        float medalX = 0.5f * (totalWidth - medalWidth);
         Vector2 anchoredPosition = _respawnsText.transform.parent.GetRequiredComponent<RectTransform>().anchoredPosition;
-        anchoredPosition.x = x;
+        anchoredPosition.x = textX;
         _respawnsText.transform.parent.GetRequiredComponent<RectTransform>().anchoredPosition = anchoredPosition;
         if (_medalIcon != null)
         {
-            Vector2 anchoredPosition2 = _medalIcon.GetRequiredComponent<RectTransform>().anchoredPosition;
-            anchoredPosition2.x = x2;
-            _medalIcon.GetRequiredComponent<RectTransform>().anchoredPosition = anchoredPosition2;
+            Vector2 medalPosition = _medalIcon.GetRequiredComponent<RectTransform>().anchoredPosition;
+            medalPosition.x = medalX;
+            _medalIcon.GetRequiredComponent<RectTransform>().anchoredPosition = medalPosition;
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Text;
 using TorvaLix;
 using TMPro;
@@ -61,13 +60,13 @@ public class ShopArea : MonoBehaviour
     protected virtual void Update()
     {
         // Cosine pulse between 0 and 1 with a 0.5 s period.
-        float t = (0f - Mathf.Cos(Time.unscaledTime * 2f * (float)Math.PI / 0.5f)) * 0.5f + 0.5f;
-        Color a = Color.Lerp(new Color(0.8f, 0.8f, 0f), new Color(1f, 1f, 0f), t);
+        float t = -Mathf.Cos(Time.unscaledTime * 2f * Mathf.PI / 0.5f) * 0.5f + 0.5f;
+        Color pulseColor = Color.Lerp(new Color(0.8f, 0.8f, 0f), new Color(1f, 1f, 0f), t);
         Color color = Color.white;
         // At 250 or more coins the count pulses yellow and the highlight shows.
         if (_currentCount >= 250)
         {
-            color = a;
+            color = pulseColor;
             _newHighlight.enabled = true;
         }
         else
@@ -75,8 +74,7 @@ public class ShopArea : MonoBehaviour
             _newHighlight.enabled = false;
         }
 
-        string val = TorvaLix.Utils.ApplyRichTextColor(_displayCount.ToString(), color);
-        _coinText.text = val;
+        _coinText.text = TorvaLix.Utils.ApplyRichTextColor(_displayCount.ToString(), color);
         StringBuilder stringBuilder = new StringBuilder();
         stringBuilder.Append(GlobalAutoLoad.Translate("menu_shop"));
         stringBuilder.Append(", ");
@@ -88,19 +86,19 @@ public class ShopArea : MonoBehaviour
     private void OnCoinCountChange()
     {
         // Difference between target and current count; zero does nothing.
-        int num = (_countOverride.HasValue ? _countOverride.Value : SaveData.Current.RemainingCoinCount()) - _currentCount;
-        if (num != 0)
+        int difference = (_countOverride.HasValue ? _countOverride.Value : SaveData.Current.RemainingCoinCount()) - _currentCount;
+        if (difference != 0)
         {
             // Tweens the shown number over one second while _currentCount moves to the target at
             // once.
-            LeanTween.value(base.gameObject, UpdateCoinCount, _currentCount, _currentCount + num, 1f).setEaseOutSine();
-            if (num > 5)
+            LeanTween.value(gameObject, UpdateCoinCount, _currentCount, _currentCount + difference, 1f).setEaseOutSine();
+            if (difference > 5)
             {
                 // The sound plays only for gains above 5, not for small gains or spending.
                 AudioManager.PlayUi("Sfx/coincount_bronze", 1f);
             }
 
-            _currentCount += num;
+            _currentCount += difference;
         }
     }
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TorvaLix;
 using TMPro;
@@ -52,7 +51,7 @@ public class ShopCharacterButton : MonoBehaviour
         if (SaveData.Current.SelectedCharacter == Kvp.Value.Key)
         {
             _text.text = GlobalAutoLoad.Translate("menu_selected");
-            float t = (0f - Mathf.Cos(Time.unscaledTime * 2f * (float)Math.PI / 0.5f)) * 0.5f + 0.5f;
+            float t = -Mathf.Cos(Time.unscaledTime * 2f * Mathf.PI / 0.5f) * 0.5f + 0.5f;
             _text.color = Color.Lerp(Color.white, new Color(1f, 1f, 0f), t);
             _text.enabled = true;
             _button.Locked = false;
@@ -82,7 +81,7 @@ public class ShopCharacterButton : MonoBehaviour
         else if (Kvp.Value.Price > SaveData.Current.RemainingCoinCount())
         {
             // Unaffordable items still show their price but are locked.
-            _text.text = string.Format("<voffset=4m><sprite name=\"coin_0\"></voffset> {0}", Kvp.Value.Price);
+            _text.text = string.Format(kPriceFormat, Kvp.Value.Price);
             _text.color = Color.white;
             _text.enabled = true;
             _button.Locked = true;
@@ -92,7 +91,7 @@ public class ShopCharacterButton : MonoBehaviour
         }
         else
         {
-            _text.text = string.Format("<voffset=4m><sprite name=\"coin_0\"></voffset> {0}", Kvp.Value.Price);
+            _text.text = string.Format(kPriceFormat, Kvp.Value.Price);
             _text.color = Color.white;
             _text.enabled = true;
             _button.Locked = false;

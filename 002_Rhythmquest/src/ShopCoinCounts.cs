@@ -2,11 +2,11 @@ using TorvaLix;
 using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Fades with the shop menus and shows total, spent and remaining coins.
+/// </summary>
 public class ShopCoinCounts : MonoBehaviour
 {
-	/// <summary>
-	/// Fades with the shop menus and shows total, spent and remaining coins.
-	/// </summary>
 	private CanvasGroup _canvas;
 
 	private const string kFormat = "<voffset=4m><sprite name=\"coin_0\"></voffset> {0}\n- <voffset=4m><sprite name=\"coin_0\"></voffset> {1}\n\n<voffset=4m><sprite name=\"coin_0\"></voffset> {2}";
@@ -28,10 +28,8 @@ public class ShopCoinCounts : MonoBehaviour
     protected virtual void Start()
     {
         _camera = Camera.main.GetComponent<PixelPerfectCamera>();
-        int num = SaveData.Current.CoinSpentCount();
-        int num2 = SaveData.Current.RemainingCoinCount();
-        _spentDisplay = num;
-        _remainingDisplay = num2;
+        _spentDisplay = SaveData.Current.CoinSpentCount();
+        _remainingDisplay = SaveData.Current.RemainingCoinCount();
         // Starts at the saved values so opening the shop doesn't count up from zero.
         _canvas.alpha = 0f;
     }
@@ -53,28 +51,28 @@ public class ShopCoinCounts : MonoBehaviour
         }
 
         // Skips text work while fully faded out.
-        if (!(_canvas.alpha <= 0f))
+        if (_canvas.alpha > 0f)
         {
-            int num = SaveData.Current.CoinCount();
-            int num2 = SaveData.Current.CoinSpentCount();
-            int num3 = SaveData.Current.RemainingCoinCount();
+            int coins = SaveData.Current.CoinCount();
+            int spent = SaveData.Current.CoinSpentCount();
+            int remaining = SaveData.Current.RemainingCoinCount();
             // Displayed values step 100 coins per second toward their targets, e.g. 300 coins
             // change in 3 s.
-            _spentDisplay = Mathf.MoveTowards(_spentDisplay, num2, Time.deltaTime * 100f);
-            _remainingDisplay = Mathf.MoveTowards(_remainingDisplay, num3, Time.deltaTime * 100f);
+            _spentDisplay = Mathf.MoveTowards(_spentDisplay, spent, Time.deltaTime * 100f);
+            _remainingDisplay = Mathf.MoveTowards(_remainingDisplay, remaining, Time.deltaTime * 100f);
             // Each number is padded to 4 digits so columns line up.
-            _text.text = string.Format("<voffset=4m><sprite name=\"coin_0\"></voffset> {0}\n- <voffset=4m><sprite name=\"coin_0\"></voffset> {1}\n\n<voffset=4m><sprite name=\"coin_0\"></voffset> {2}", TorvaLix.Utils.PadRichTextNumber(num.ToString(), 4, false), TorvaLix.Utils.PadRichTextNumber(Mathf.RoundToInt(_spentDisplay).ToString(), 4, false), TorvaLix.Utils.PadRichTextNumber(Mathf.RoundToInt(_remainingDisplay).ToString(), 4, false));
+            _text.text = string.Format(kFormat, TorvaLix.Utils.PadRichTextNumber(coins.ToString(), 4, false), TorvaLix.Utils.PadRichTextNumber(Mathf.RoundToInt(_spentDisplay).ToString(), 4, false), TorvaLix.Utils.PadRichTextNumber(Mathf.RoundToInt(_remainingDisplay).ToString(), 4, false));
         }
     }
 
     protected virtual void LateUpdate()
     {
-        float ratioScale = _camera.GetComponent<PixelPerfectCamera>().ratioScale;
+        float ratioScale = _camera.ratioScale;
         // Pinned 105 units above the camera parent, scaled by the pixel-perfect ratio, then
         // rounded to whole units to stay on the pixel grid.
         Vector3 position = _camera.transform.parent.position + Vector3.up * 105f * ratioScale;
         position.x = Mathf.Round(position.x);
         position.y = Mathf.Round(position.y);
-        ((Transform)GetComponent<RectTransform>()).position = position;
+        GetComponent<RectTransform>().position = position;
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using TorvaLix;
 using TMPro;
@@ -55,7 +54,7 @@ public class ShopFollowerButton : MonoBehaviour
         if (Kvp.Value.Key == "ghost")
         {
             // The ghost bobs up to 4 units in time with the music beat.
-            _spriteTransform.anchoredPosition += Vector2.up * Mathf.Sin(MenuSceneController.CurrentBeat() * (float)Math.PI) * -4f;
+            _spriteTransform.anchoredPosition += Vector2.up * Mathf.Sin(MenuSceneController.CurrentBeat() * Mathf.PI) * -4f;
         }
 
         // States are checked in order: selected, owned, demo-locked, unaffordable, buyable. An
@@ -63,7 +62,7 @@ public class ShopFollowerButton : MonoBehaviour
         if (SaveData.Current.SelectedFollower == Kvp.Value.Key)
         {
             _text.text = GlobalAutoLoad.Translate("menu_selected");
-            float t = (0f - Mathf.Cos(Time.unscaledTime * 2f * (float)Math.PI / 0.5f)) * 0.5f + 0.5f;
+            float t = -Mathf.Cos(Time.unscaledTime * 2f * Mathf.PI / 0.5f) * 0.5f + 0.5f;
             _text.color = Color.Lerp(Color.white, new Color(1f, 1f, 0f), t);
             _text.enabled = true;
             _button.Locked = false;
@@ -92,7 +91,7 @@ public class ShopFollowerButton : MonoBehaviour
         }
         else if (Kvp.Value.Price > SaveData.Current.RemainingCoinCount())
         {
-            _text.text = string.Format("<voffset=4m><sprite name=\"coin_0\"></voffset> {0}", Kvp.Value.Price);
+            _text.text = string.Format(kPriceFormat, Kvp.Value.Price);
             _text.color = Color.white;
             _text.enabled = true;
             // Unaffordable followers show the price but stay locked.
@@ -103,7 +102,7 @@ public class ShopFollowerButton : MonoBehaviour
         }
         else
         {
-            _text.text = string.Format("<voffset=4m><sprite name=\"coin_0\"></voffset> {0}", Kvp.Value.Price);
+            _text.text = string.Format(kPriceFormat, Kvp.Value.Price);
             _text.color = Color.white;
             _text.enabled = true;
             _button.Locked = false;

@@ -230,9 +230,8 @@ public class VerifiedArtist
         // the whole CSV a second time.
         var result = new List<VerifiedArtist>(dictionaries.Count());
 
-        foreach (var dictionary in dictionaries)
+        foreach (var entry in dictionaries)
         {
-            Dictionary<string, string> entry = dictionary;
             // A row missing any expected column throws KeyNotFoundException from the indexer; it
             // is logged and skipped so one short row does not drop the whole list.
             try

@@ -50,7 +50,7 @@ namespace NWaves.Transforms
             _fft.Dispose();
         }
 
-        public (NativeArray<float> magnitudes, NativeArray<float> phases, int count) Direct(NativeArray<float> input)
+        public (NativeArray<float> real, NativeArray<float> imaginary, int count) Direct(NativeArray<float> input)
         {
             // This counts full frames only. For example, 4096 samples with window 1024 and hop 256
             // give (4096 - 1024) / 256 + 1 = 13 frames, and input shorter than one window gives 0.
@@ -150,9 +150,6 @@ namespace NWaves.Transforms
                     block[i] *= _windowSamples[i];
                 }
 
-                var rStftBlock = rStft;
-                var iStftBlock = iStft;
-
                 var stftOffset = stftIndex * _fftSize;
 
                 // The real FFT packs even samples into the real part and odd samples into the
@@ -207,32 +204,32 @@ namespace NWaves.Transforms
                 }
 
                 // swap
-                var realReverseIndex = 0;
-                var imagReverseIndex = 0;
+                var index = 0;
+                var reversedIndex = 0;
 
-                // Bit-reversal reordering: imagReverseIndex tracks the bit-reversed counterpart of
-                // realReverseIndex. Swapping only when the first is larger swaps each pair exactly
+                // Bit-reversal reordering: reversedIndex tracks the bit-reversed counterpart of
+                // index. Swapping only when the first is larger swaps each pair exactly
                 // once.
-                for (; realReverseIndex < mask; realReverseIndex++)
+                for (; index < mask; index++)
                 {
-                    if (realReverseIndex > imagReverseIndex)
+                    if (index > reversedIndex)
                     {
-                        var t = _real[imagReverseIndex];
-                        var t2 = _imag[imagReverseIndex];
+                        var t = _real[reversedIndex];
+                        var t2 = _imag[reversedIndex];
 
-                        _real[imagReverseIndex] = _real[realReverseIndex];
-                        _imag[imagReverseIndex] = _imag[realReverseIndex];
+                        _real[reversedIndex] = _real[index];
+                        _imag[reversedIndex] = _imag[index];
 
-                        _real[realReverseIndex] = t;
-                        _imag[realReverseIndex] = t2;
+                        _real[index] = t;
+                        _imag[index] = t2;
                     }
 
                     int bit = hlen;
                     // Reversed increment: clear set bits from the top down, then set the first
                     // clear one.
-                    for (; imagReverseIndex >= bit; imagReverseIndex -= bit, bit >>= 1) { }
+                    for (; reversedIndex >= bit; reversedIndex -= bit, bit >>= 1) { }
 
-                    imagReverseIndex += bit;
+                    reversedIndex += bit;
                 }
 
                 #endregion
@@ -240,18 +237,18 @@ namespace NWaves.Transforms
 
                 // Each output bin combines bin k with its mirror bin N - k through the _ar, _ai,
                 // _br and _bi tables. Bin 0 pairs with itself.
-                rStftBlock[stftOffset] = _real[0] * _ar[0] - _imag[0] * _ai[0] + _real[0] * _br[0] + _imag[0] * _bi[0];
-                iStftBlock[stftOffset] = _imag[0] * _ar[0] + _real[0] * _ai[0] + _real[0] * _bi[0] - _imag[0] * _br[0];
+                rStft[stftOffset] = _real[0] * _ar[0] - _imag[0] * _ai[0] + _real[0] * _br[0] + _imag[0] * _bi[0];
+                iStft[stftOffset] = _imag[0] * _ar[0] + _real[0] * _ai[0] + _real[0] * _bi[0] - _imag[0] * _br[0];
                 for (int k = 1; k < _fftFftSize; k += 1)
                 {
-                    rStftBlock[stftOffset + k] = _real[k] * _ar[k] - _imag[k] * _ai[k] + _real[_fftFftSize - k] * _br[k] + _imag[_fftFftSize - k] * _bi[k];
-                    iStftBlock[stftOffset + k] = _imag[k] * _ar[k] + _real[k] * _ai[k] + _real[_fftFftSize - k] * _bi[k] - _imag[_fftFftSize - k] * _br[k];
+                    rStft[stftOffset + k] = _real[k] * _ar[k] - _imag[k] * _ai[k] + _real[_fftFftSize - k] * _br[k] + _imag[_fftFftSize - k] * _bi[k];
+                    iStft[stftOffset + k] = _imag[k] * _ar[k] + _real[k] * _ai[k] + _real[_fftFftSize - k] * _bi[k] - _imag[_fftFftSize - k] * _br[k];
                 }
 
                 // The last bin comes from real minus imaginary of bin 0 and has a zero imaginary
                 // part.
-                rStftBlock[stftOffset + _fftFftSize] = _real[0] - _imag[0];
-                iStftBlock[stftOffset + _fftFftSize] = 0;
+                rStft[stftOffset + _fftFftSize] = _real[0] - _imag[0];
+                iStft[stftOffset + _fftFftSize] = 0;
 
                 // The Temp buffers are allocated and freed once per frame.
                 block.Dispose();
