@@ -451,12 +451,12 @@ public class BpmAnalyzer
         means.Dispose();
 
         var strengthsSignal = new DiscreteSignal(samplingRate, strengths);
-        var boxcar = new DiscreteSignal(samplingRate, Window.Hamming(5), false);
-        var strengthsSignalTransformed = Operation.Convolve(strengthsSignal, boxcar);
+        var shortHamming = new DiscreteSignal(samplingRate, Window.Hamming(5), false);
+        var strengthsSignalTransformed = Operation.Convolve(strengthsSignal, shortHamming);
         strengthsSignalTransformed.NormalizeMax();
         // Skips the kernel's leading half so the smoothed curve lines up with the original indices
         // again.
-        NativeArray<float>.Copy(strengthsSignalTransformed.Samples, boxcar.Length / 2, strengths, 0, strengths.Length);
+        NativeArray<float>.Copy(strengthsSignalTransformed.Samples, shortHamming.Length / 2, strengths, 0, strengths.Length);
 
         if (bpm == 110f)
         {

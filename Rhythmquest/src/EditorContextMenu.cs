@@ -68,14 +68,14 @@ public class EditorContextMenu : MonoBehaviour
         Vector2 rightBounds = new Vector2(_transform.rect.xMax, _transform.rect.yMin);
         rightBounds = _transform.TransformPoint(rightBounds);
         
-        Vector2 rect = _uiCanvas.InverseTransformPoint(rightBounds);
+        Vector2 canvasCorner = _uiCanvas.InverseTransformPoint(rightBounds);
 
-        if (rect.x > _uiCanvas.rect.xMax)
+        if (canvasCorner.x > _uiCanvas.rect.xMax)
         {
             pivot.x = 1;
         }
 
-        if (rect.y < _uiCanvas.rect.yMin)
+        if (canvasCorner.y < _uiCanvas.rect.yMin)
         {
             pivot.y = 0;
         }
